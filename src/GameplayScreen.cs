@@ -256,6 +256,7 @@ namespace ArrowInTheKnee
             ArrowInTheKnee.Store.RepairCastleListing.LoadContent(_content);
             ArrowInTheKnee.GameObjects.Repairman.LoadContent(_content);
             ArrowInTheKnee.Store.ResurrectPlayerListing.LoadContent(_content);
+            ScoreSprite.LoadContent(_content);
             ArrowInTheKnee.GameObjects.ShadowDragon.LoadContent(_content);
             ArrowInTheKnee.GameObjects.ShadowFire.LoadContent(_content);
             ArrowInTheKnee.Store.StoreInventoryListing.LoadContent(_content);

@@ -30,6 +30,27 @@ namespace ArrowInTheKnee.GameObjects
             // 0.
             Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
         }
+
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+
+            // At X below 260 it hits the castle and is removed. Damage scales with remaining
+            // health; with health 1 that is DamagePerHit in full.
+            if(260 > Position.X)
+            {
+                int damage = (int)((float)DamagePerHit * (float)Health / InitialHealth);
+                _game.castle.Damage(damage);
+                RemoveFromGame();
+            }
+        }
+
+        public override void Kill()
+        {
+            base.Kill();
+            // Removed at once, so no dying state is left behind.
+            RemoveFromGame();
+        }
     }
 
     class ShadowFire : Fireball
@@ -71,20 +92,6 @@ namespace ArrowInTheKnee.GameObjects
             _rotationalVelocity = (float)0.03;
         }
 
-        public override void Update(GameTime gameTime)
-        {
-            base.Update(gameTime);
-
-            // At X below 260 it hits the castle and is removed. Damage scales with remaining
-            // health; with health 1 that is DamagePerHit in full.
-            if(260 > Position.X)
-            {
-                int damage = (int)((float)DamagePerHit * (float)Health / InitialHealth);
-                _game.castle.Damage(damage);
-                RemoveFromGame();
-            }
-        }
-
         public override void CollisionCheck(GameObject otherObj)
         {
             // Repairmen take damage but the fireball goes on.
@@ -115,12 +122,45 @@ namespace ArrowInTheKnee.GameObjects
 
             return false;
         }
+    }
 
-        public override void Kill()
+    /// <summary>
+    /// DragonStandard's fireball: it flies at the castle and damages repairmen on the way. It has
+    /// health 1, so any arrow destroys it, and an ice arrow stops it while it is frozen.
+    /// </summary>
+    class FireballStandard : Fireball
+    {
+        private static string _spriteName;
+        private Sprite _objectSprite;
+        protected override GraphicsCharacter ObjectCharacter { get { return _objectSprite; } }
+
+        private static CollisionData _collisionData;
+
+        public static void LoadContent(ContentManager content)
         {
-            base.Kill();
-            // Removed at once, so no dying state is left behind.
-            RemoveFromGame();
+            _spriteName = @"Fireball";
+
+            Texture2D originalSprite = content.Load<Texture2D>(@"Bitmaps\Fireball");
+            Color[] pixelDataFromSpriteSheet = new Color[originalSprite.Width * originalSprite.Height];
+            originalSprite.GetData<Color>(pixelDataFromSpriteSheet);
+            _collisionData = new CollisionData(pixelDataFromSpriteSheet);
+        }
+
+        public FireballStandard(GameplayScreen game, Vector2 initialPosition, Vector2 initialVelocity, float difficultyFactor) :
+            base(game, initialPosition, initialVelocity, difficultyFactor)
+        {
+            _objectSprite = new Sprite(_spriteName, _collisionData, initialPosition);
+            CollisionRectangle = new Rectangle((int)Position.X, (int)Position.Y - ObjectCharacter.Height,
+                ObjectCharacter.Width, ObjectCharacter.Height);
+            Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
+        }
+
+        public override void CollisionCheck(GameObject otherObj)
+        {
+            if (otherObj is Repairman && IsColliding(otherObj, true))
+            {
+                otherObj.Damage(this, DamagePerHit);
+            }
         }
     }
 }

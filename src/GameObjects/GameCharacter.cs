@@ -75,7 +75,7 @@ namespace ArrowInTheKnee.GameObjects
 					// Only animated characters have a wind-up animation; others just reset the
 					// wind-up timer.
 					if (ObjectCharacter is AnimatedCharacter)
-						((ObjectCharacter as AnimatedCharacter).StartWindUp());
+						(ObjectCharacter as AnimatedCharacter).StartWindUp();
 					_timeWindingUp = TimeSpan.Zero;
 				}
 			}
@@ -161,7 +161,7 @@ namespace ArrowInTheKnee.GameObjects
 				return;
 
 			if (ObjectCharacter is AnimatedCharacter)
-				((ObjectCharacter as AnimatedCharacter).StartAttack());
+				(ObjectCharacter as AnimatedCharacter).StartAttack();
 
 			// reset amount of time since last attack
 			_timeSinceLastAttack = TimeSpan.Zero;

@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ArrowInTheKnee.Tests
+{
+    /// <summary>
+    /// Input put in by the test instead of read from the devices: the keyboard and pads it holds
+    /// become the current states on the next frame.
+    /// </summary>
+    class ScriptedInput : InputState
+    {
+        public KeyboardState Keyboard;
+        public readonly GamePadState[] GamePads = new GamePadState[MaxInputs];
+
+        protected override KeyboardState ReadKeyboard()
+        {
+            return Keyboard;
+        }
+
+        protected override GamePadState ReadGamePad(PlayerIndex playerIndex)
+        {
+            return GamePads[(int)playerIndex];
+        }
+    }
+
+    /// <summary>
+    /// The real ArrowInTheKneeGame, started once to make its window, device and content, then
+    /// stepped frame by frame through its ScreenManager at 60 frames a second of game time.
+    /// </summary>
+    sealed class GameHarness : IDisposable
+    {
+        public static readonly TimeSpan Frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+
+        public readonly ArrowInTheKneeGame Game;
+        public readonly ScreenManager Manager;
+        public readonly ScriptedInput Input = new ScriptedInput();
+        TimeSpan _total;
+
+        public GameHarness()
+        {
+            Game = new ArrowInTheKneeGame();
+            Game.RunOneFrame();
+            Manager = Game.Components.OfType<ScreenManager>().Single();
+            typeof(ScreenManager).GetField("_input", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Manager, Input);
+        }
+
+        public void Step(int frames = 1, bool draw = true)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                _total += Frame;
+                GameTime gameTime = new GameTime(_total, Frame);
+                Manager.Update(gameTime);
+                if (draw)
+                    Manager.Draw(gameTime);
+            }
+        }
+
+        public void StepSeconds(double seconds, bool draw = true)
+        {
+            Step((int)Math.Ceiling(seconds * 60), draw);
+        }
+
+        /// <summary>
+        /// Holds the key down for one frame, then lets it go for one.
+        /// </summary>
+        public void Press(Keys key)
+        {
+            Input.Keyboard = new KeyboardState(key);
+            Step();
+            Input.Keyboard = default(KeyboardState);
+            Step();
+        }
+
+        public void Press(PlayerIndex player, Buttons button)
+        {
+            Hold(player, button);
+            Step();
+            Hold(player);
+            Step();
+        }
+
+        /// <summary>
+        /// Sets the pad's state from the next frame on: connected, with these buttons down and the
+        /// left stick where given.
+        /// </summary>
+        public void Hold(PlayerIndex player, Buttons buttons = 0, Vector2 leftStick = default(Vector2))
+        {
+            Input.GamePads[(int)player] = new GamePadState(new GamePadThumbSticks(leftStick, Vector2.Zero),
+                new GamePadTriggers(), new GamePadButtons(buttons), new GamePadDPad());
+        }
+
+        public GameScreen[] Screens { get { return Manager.GetScreens(); } }
+
+        public T Top<T>() where T : GameScreen
+        {
+            return Screens.Last() as T;
+        }
+
+        /// <summary>
+        /// Steps until the condition holds, failing after the given seconds of game time.
+        /// </summary>
+        public void StepUntil(Func<bool> condition, double seconds, bool draw = true)
+        {
+            int frames = (int)(seconds * 60);
+            for (int i = 0; i < frames && !condition(); i++)
+                Step(1, draw);
+            Assert.True(condition(), "condition not met within " + seconds + " s of game time");
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+        }
+    }
+}
