@@ -979,7 +979,7 @@ namespace ArrowInTheKnee
                         gameObject.RemoveFromGame();
                 }
 
-                foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsNotAdded)
+                foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsToAdd)
                 {
                     if (gameObject is ArrowInTheKnee.GameObjects.CityGuard)
                         gameObject.RemoveFromGame();

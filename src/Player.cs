@@ -538,7 +538,7 @@ namespace ArrowInTheKnee
             }
 
             // fire arrow
-            if (input.IsNewButtonRelease(Buttons.A, playerIndex) && _arrowKnocked)
+            if ((input.IsNewButtonRelease(Buttons.A, playerIndex) || input.IsNewKeyRelease(_shootArrowKey, playerIndex)) && _arrowKnocked)
             {
                 _arrowKnocked = false;
 

@@ -16,7 +16,7 @@ namespace ArrowInTheKnee.GameObjects
     abstract class ClimbingBaddie : Baddie
     {
         #region Properties
-        protected virtual TimeSpan AttackCooldown { get { return TimeSpan.FromSeconds(2); } }
+        protected override TimeSpan AttackCooldownTime { get { return TimeSpan.FromSeconds(2); } }
         protected virtual float ClimbingSpeed { get { return 2f; } }
 
         protected virtual bool IsClimbing { get; set; }

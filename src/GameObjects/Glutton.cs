@@ -186,7 +186,7 @@ namespace ArrowInTheKnee.GameObjects
                 {
                     _explodingSprite.ChangeSpriteName(_exploding2Name);
                 }
-                if (_timeSinceExplodingStart > _timeToFinishExploding)
+                if (_timeSinceExplodingStart > _timeToFinishExploding && !_finishedExploding)
                 {
                     FinishExploding();
                 }

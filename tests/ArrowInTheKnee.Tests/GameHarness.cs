@@ -44,8 +44,15 @@ namespace ArrowInTheKnee.Tests
 
         public GameHarness()
         {
+            // Every run starts as the stand-in answers: trial, nobody signed in, all options on.
+            Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode = true;
+            for (PlayerIndex player = PlayerIndex.One; player <= PlayerIndex.Four; player++)
+                Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers[player] = null;
+            GameOptions.MusicEnabled = GameOptions.SfxEnabled = GameOptions.ControllerVibrations = true;
+
             Game = new ArrowInTheKneeGame();
             Game.RunOneFrame();
+            Jukebox.StopSong();
             Manager = Game.Components.OfType<ScreenManager>().Single();
             typeof(ScreenManager).GetField("_input", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Manager, Input);
         }
@@ -96,6 +103,16 @@ namespace ArrowInTheKnee.Tests
                 new GamePadTriggers(), new GamePadButtons(buttons), new GamePadDPad());
         }
 
+        /// <summary>
+        /// Skips the logo with a select press and waits until the main menu has come on.
+        /// </summary>
+        public MainMenuScreen StartToMainMenu()
+        {
+            Press(Keys.Enter);
+            StepUntil(() => Screens.Length == 2 && Top<MainMenuScreen>() != null && Top<MainMenuScreen>().ScreenState == ScreenState.Active, 3);
+            return Top<MainMenuScreen>();
+        }
+
         public GameScreen[] Screens { get { return Manager.GetScreens(); } }
 
         public T Top<T>() where T : GameScreen
@@ -114,9 +131,44 @@ namespace ArrowInTheKnee.Tests
             Assert.True(condition(), "condition not met within " + seconds + " s of game time");
         }
 
+        /// <summary>
+        /// Reads a field or property the class keeps to itself, looking through its base classes.
+        /// </summary>
+        public static T Private<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+                FieldInfo field = type.GetField(name, flags);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+                PropertyInfo property = type.GetProperty(name, flags);
+                if (property != null)
+                    return (T)property.GetValue(owner);
+            }
+            throw new MissingMemberException(owner.GetType().Name, name);
+        }
+
+        /// <summary>
+        /// The texts of a menu screen's entries, top to bottom.
+        /// </summary>
+        public static string[] MenuTexts(MenuScreen menu)
+        {
+            return Private<System.Collections.Generic.IList<MenuEntry>>(menu, "MenuEntries").Select(entry => entry.Text).ToArray();
+        }
+
+        /// <summary>
+        /// Stops the music but leaves the game and its window alive: closing a window (SDL_Quit,
+        /// then XCloseDisplay) now and then deadlocks inside Mesa's software renderer under Xvfb,
+        /// and a game left to the garbage collector crashes in its finalizers. The games go when
+        /// the test process ends.
+        /// </summary>
         public void Dispose()
         {
-            Game.Dispose();
+            Jukebox.StopSong();
+            OpenGames.Add(Game);
         }
+
+        static readonly System.Collections.Generic.List<ArrowInTheKneeGame> OpenGames = new System.Collections.Generic.List<ArrowInTheKneeGame>();
     }
 }
