@@ -292,6 +292,162 @@ namespace ArrowInTheKnee.Tests
             }
         }
 
+        [Fact]
+        public void DamageCountsAfterTheFrameAndEachEnemyTakesOnlyItsOwnArrows()
+        {
+            using (var game = new GameHarness())
+            {
+                GameplayScreen gameplay = StartQuietField(game);
+                Player player = GameHarness.Private<Player[]>(gameplay, "_players")[0];
+                ArrowStandard arrow = gameplay.ArrowPoolInstance.GetNewArrow(Vector2.Zero, Vector2.Zero, player);
+                var charged = new ArrowCharged(gameplay, Vector2.Zero, Vector2.Zero, player);
+
+                // A grunt (health 3) reports death only on the lethal hit, and dies when the
+                // frame's damage is processed.
+                var grunt = new Grunt(gameplay, new Vector2(600, 672), 0f);
+                Assert.False(grunt.Damage(arrow, 1));
+                Assert.False(grunt.Damage(arrow, 1));
+                Assert.True(grunt.Damage(arrow, 1));
+                Assert.True(grunt.IsAlive);
+                grunt.ProcessDamage();
+                Assert.False(grunt.IsAlive);
+
+                // A glutton ignores standard arrows; a power shot bursts it into ten zombies.
+                var glutton = new Glutton(gameplay, new Vector2(600, 672), 0f, false);
+                gameplay.AddObject(glutton);
+                game.Step(1, false);
+                Assert.False(glutton.Damage(arrow, 1));
+                Assert.True(glutton.Damage(charged, 3));
+                game.StepSeconds(0.6, false);
+                Assert.True(glutton.IsOutOfGame);
+                Assert.Equal(10, gameplay.CountEnemyObjects(typeof(Zombie)));
+
+                // A dragon's fireball falls to any arrow; a shadow fire only to a tar arrow.
+                var fireball = new FireballStandard(gameplay, new Vector2(600, 300), Vector2.Zero, 1f);
+                Assert.True(fireball.Damage(arrow, 1));
+                var shadowFire = new ShadowFire(gameplay, new Vector2(600, 300), Vector2.Zero, 1f);
+                Assert.False(shadowFire.Damage(charged, 3));
+                Assert.True(shadowFire.Damage(new ArrowTar(gameplay, Vector2.Zero, Vector2.Zero, player), 0));
+                Assert.True(shadowFire.IsOutOfGame);
+            }
+        }
+
+        [Fact]
+        public void GuardsStopAtFortyRepairmenAtFourAndAFullFieldHoldsBackBaddiesButNotArrows()
+        {
+            using (var game = new GameHarness())
+            {
+                GameplayScreen gameplay = StartQuietField(game);
+                Player player = GameHarness.Private<Player[]>(gameplay, "_players")[0];
+                var queue = GameHarness.Private<List<GameObject>>(gameplay, "_objectsToAdd");
+
+                for (int i = 0; i < 41; i++)
+                    player.AddCityGuard();
+                Assert.Equal(40, gameplay.NumCityGuardsInGame);
+                Assert.Equal(40, queue.OfType<CityGuard>().Count());
+                Assert.False(gameplay.SpaceForMoreCityGuards);
+
+                for (int i = 0; i < 5; i++)
+                    gameplay.AddObject(new Repairman(gameplay, player));
+                Assert.Equal(4, gameplay.NumRepairmenInGame);
+                game.Step(1, false);
+                Repairman[] repairmen = Friendlies(gameplay).OfType<Repairman>().ToArray();
+                Assert.Equal(new[] { 260f, 240f, 220f, 200f }, repairmen.Select(r => r.Position.X));
+                Assert.False(gameplay.SpaceForMoreRepairmen);
+                repairmen[0].Kill();
+                Assert.True(gameplay.SpaceForMoreRepairmen);
+
+                // 46 in play; 60 more grunts fill it to 100 and the rest wait, but an arrow and a
+                // fireball still go in.
+                for (int i = 0; i < 60; i++)
+                    gameplay.AddObject(new Grunt(gameplay, new Vector2(1000, 672), 0f));
+                gameplay.AddObject(new FireballStandard(gameplay, new Vector2(900, 300), Vector2.Zero, 1f));
+                gameplay.AddObject(gameplay.ArrowPoolInstance.GetNewArrow(new Vector2(500, 300), Vector2.Zero, player));
+                game.Step(1, false);
+                Assert.Equal(6, gameplay.CountObjectsNotAdded(typeof(Grunt)));
+                Assert.Equal(1, gameplay.CountEnemyObjects(typeof(FireballStandard)));
+                Assert.Equal(102, Friendlies(gameplay).Count + Enemies(gameplay).Count);
+            }
+        }
+
+        [Fact]
+        public void EachWaveSendsItsOwnListWithMoreAPerSpawnForMorePlayers()
+        {
+            using (var game = new GameHarness())
+            {
+                GameplayScreen gameplay = StartQuietField(game);
+                Assert.Equal(new[] { "Grunt:15", "Villager:1" }, SpawnWave(gameplay, 1));
+                Assert.Equal(new[] { "Brute:8", "DragonStandard:1", "Glutton:1", "Grunt:30", "Villager:1" }, SpawnWave(gameplay, 6));
+                Assert.Equal(new[] { "Villager:1", "Zombie:40", "ZombieBrute:5" }, SpawnWave(gameplay, 7));
+
+                // The shadow dragon comes first; zombies come from the pool, rising out of dirt.
+                var queue = GameHarness.Private<List<GameObject>>(gameplay, "_objectsToAdd");
+                Assert.Equal(new[] { "ShadowDragon:1", "Villager:5", "Zombie:60" }, SpawnWave(gameplay, 30));
+                Assert.IsType<ShadowDragon>(queue.First());
+                Assert.All(GameHarness.Private<Dirt[]>(gameplay.DirtPoolInstance, "_dirtCollection"), Assert.NotNull);
+
+                // Three players make each spawn of grunts two; dragons and villagers stay one.
+                gameplay.AddNewPlayer(PlayerIndex.Two);
+                gameplay.AddNewPlayer(PlayerIndex.Three);
+                Assert.Equal(new[] { "Brute:6", "DragonStandard:1", "Grunt:34", "Ninja:18", "Villager:4" }, SpawnWave(gameplay, 4));
+            }
+        }
+
+        [Fact]
+        public void KillsPayTheirPointsToTheShooterVillagersCostOrPayAndPointsNeverFallBelowZero()
+        {
+            using (var game = new GameHarness())
+            {
+                GameplayScreen gameplay = StartQuietField(game);
+                Player player = GameHarness.Private<Player[]>(gameplay, "_players")[0];
+                Player second = gameplay.AddNewPlayer(PlayerIndex.Two);
+
+                // A villager shot dead costs 10, but points stop at 0.
+                var villager = new Villager(gameplay, new Vector2(600, 672));
+                gameplay.AddObject(villager);
+                game.Step(1, false);
+                Shoot(game, Aim(gameplay, villager.CollisionRectangle.Center + new Point(-60, 0)), 5);
+                game.Step(40, false);
+                Assert.False(villager.IsAlive);
+                Assert.Equal(0, player.Points);
+                Assert.Equal(1, player.TotalVillagersKilled);
+                Assert.Contains(ScoreTexts(gameplay), text => text == "-10");
+
+                // One that runs off the left edge pays 10 to every player.
+                var runner = new Villager(gameplay, new Vector2(100, 672));
+                gameplay.AddObject(runner);
+                game.StepUntil(() => runner.IsOutOfGame, 3, false);
+                Assert.Equal(10, player.Points);
+                Assert.Equal(10, second.Points);
+
+                // A guard's kill is paid to its owner.
+                second.AddCityGuard();
+                gameplay.AddObject(new Grunt(gameplay, new Vector2(200, 672), 0f));
+                game.StepUntil(() => second.Points > 10, 5, false);
+                Assert.Equal(13, second.Points);
+                Assert.Equal(10, player.Points);
+            }
+        }
+
+        /// <summary>
+        /// Runs a new WaveManager for the wave until it has sent its last spawn, and counts what
+        /// it queued, by type.
+        /// </summary>
+        static string[] SpawnWave(GameplayScreen gameplay, int wave)
+        {
+            var queue = GameHarness.Private<List<GameObject>>(gameplay, "_objectsToAdd");
+            queue.Clear();
+            var waveManager = new WaveManager(gameplay, wave);
+            TimeSpan total = TimeSpan.Zero;
+            for (int frame = 0; frame < 60 * 600 && !waveManager.WaveComplete; frame++)
+            {
+                total += GameHarness.Frame;
+                waveManager.Update(new GameTime(total, GameHarness.Frame));
+            }
+            Assert.True(waveManager.WaveComplete);
+            return queue.GroupBy(o => o.GetType().Name).OrderBy(g => g.Key).Select(g => g.Key + ":" + g.Count()).ToArray();
+        }
+
         /// <summary>
         /// The trial's Play Game start, past the Tutorial box: no wave spawns while the tutorial
         /// runs, so the field holds only what the test adds (and the dummy at x 800).
