@@ -118,7 +118,16 @@ namespace ArrowInTheKnee.Tests
                     game.Press(Keys.Down);
                 }
                 Assert.Equal(ItemType.PatellaSmasher, players[1].CurrentItem);
-                Assert.Equal(2, GameHarness.Private<List<GameObject>>(gameplay, "_objectsToAdd").OfType<Repairman>().Count());
+
+                // Escape finishes both scrolls; in the next wave the repairmen mend the castle and
+                // the guards stand in the field.
+                gameplay.castle.Damage(20);
+                game.Press(Keys.Escape);
+                game.StepUntil(() => gameplay.CurrentWaveNumber == 2 && game.Top<MessageBoxScreen>() != null, 2, false);
+                game.Press(Keys.Enter);
+                game.StepSeconds(2.5, false);
+                Assert.InRange(gameplay.castle.Health, 84, 99);
+                Assert.Equal(2, Objects<CityGuard>(gameplay).Count(guard => guard.IsAlive));
             }
         }
 
@@ -381,8 +390,11 @@ namespace ArrowInTheKnee.Tests
             {
                 GameplayScreen gameplay = Play(game, false);
                 Player one = Players(gameplay)[0];
-                Set(gameplay, "_currentWave", 6);
+                Assert.True(ArrowInTheKneeGame.IsTrialMode);
+                one.AddCityGuard();
+                JumpToWave(game, gameplay, 6);
                 StoreScreen store = ClearWave(game, gameplay);
+                Assert.Single(GameHarness.Private<List<GameObject>>(gameplay, "_friendliesInGame").OfType<CityGuard>());
                 game.Press(Keys.Enter);
                 game.StepSeconds(0.3, false);
 
@@ -399,10 +411,9 @@ namespace ArrowInTheKnee.Tests
                 Assert.Equal(230, one.Points);
                 Assert.Equal(0, one.Inventory.PatellaSmasherCount);
 
-                // Two guards hired just before wave 7.
+                // One guard in the field and one hired just before wave 7.
                 game.Press(PlayerIndex.One, Buttons.DPadDown);
                 game.Press(PlayerIndex.One, Buttons.DPadDown);
-                game.Press(PlayerIndex.One, Buttons.A);
                 game.Press(PlayerIndex.One, Buttons.A);
                 Assert.Equal(2, gameplay.NumCityGuardsInGame);
                 game.Press(PlayerIndex.One, Buttons.B);
@@ -416,6 +427,7 @@ namespace ArrowInTheKnee.Tests
                 game.StepSeconds(0.6, false);
                 Assert.Same(gameplay, game.Top<GameScreen>());
                 Assert.Equal(0, gameplay.NumCityGuardsInGame);
+                Assert.Empty(Objects<CityGuard>(gameplay));
                 int ammo = one.Ammo;
                 game.Press(PlayerIndex.One, Buttons.A);
                 game.Press(Keys.Space);
@@ -435,7 +447,7 @@ namespace ArrowInTheKnee.Tests
                 players[0].TotalMoneyEarned = 500;
                 players[0].TotalBaddiesKilled = 100;
                 players[0].TotalGruntsShotInKnee = 20;
-                Set(gameplay, "_currentWave", 30);
+                JumpToWave(game, gameplay, 30);
                 EndWave(game, gameplay);
                 Assert.IsType<LoadingScreen>(game.Top<GameScreen>());
                 game.StepUntil(() => game.Top<VictoryScreen>() != null, 2);
@@ -488,8 +500,7 @@ namespace ArrowInTheKnee.Tests
         }
 
         /// <summary>
-        /// Ends the current wave at once while its box is up, then dismisses the box and "Wave
-        /// Complete!" and returns the store that follows, once it has come on.
+        /// Ends the current wave at once and returns the store that follows, once it has come on.
         /// </summary>
         static StoreScreen ClearWave(GameHarness game, GameplayScreen gameplay)
         {
@@ -506,12 +517,30 @@ namespace ArrowInTheKnee.Tests
         /// </summary>
         static void EndWave(GameHarness game, GameplayScreen gameplay)
         {
-            object waveManager = GameHarness.Private<object>(gameplay, "_waveManager");
-            waveManager.GetType().GetMethod("InstantKillAddBaddies").Invoke(waveManager, new object[] { Players(gameplay) });
+            InstantKill(gameplay);
             game.StepUntil(() => game.Top<MessageBoxScreen>() != null && game.Top<MessageBoxScreen>().ScreenState == ScreenState.Active, 2, false);
             game.Press(Keys.Enter);
             game.StepUntil(() => game.Top<MessageBoxScreen>() != null && Message(game.Top<MessageBoxScreen>()) == "Wave Complete!", 2, false);
             game.Press(Keys.Enter);
+        }
+
+        /// <summary>
+        /// Empties the current wave and marks its store done while the wave's box is up, so that
+        /// dismissing the box starts the given wave; returns with that wave's box up.
+        /// </summary>
+        static void JumpToWave(GameHarness game, GameplayScreen gameplay, int wave)
+        {
+            InstantKill(gameplay);
+            Set(gameplay, "_currentWave", wave - 1);
+            Set(gameplay, "_currentWaveStatus", 2);
+            game.Press(Keys.Enter);
+            game.StepUntil(() => gameplay.CurrentWaveNumber == wave && game.Top<MessageBoxScreen>() != null, 2, false);
+        }
+
+        static void InstantKill(GameplayScreen gameplay)
+        {
+            object waveManager = GameHarness.Private<object>(gameplay, "_waveManager");
+            waveManager.GetType().GetMethod("InstantKillAddBaddies").Invoke(waveManager, new object[] { Players(gameplay) });
         }
 
         /// <summary>
