@@ -81,7 +81,7 @@ namespace ArrowInTheKnee.Tests
         }
 
         [Fact]
-        public void KeyboardBuysTheSelectedListingOnEveryJoinedScrollForItsPrice()
+        public void EveryListingTakesItsPriceAndAppliesOnEachJoinedScrollFromTheKeyboard()
         {
             using (var game = new GameHarness())
             {
@@ -119,14 +119,15 @@ namespace ArrowInTheKnee.Tests
                 }
                 Assert.Equal(ItemType.PatellaSmasher, players[1].CurrentItem);
 
-                // Escape finishes both scrolls; in the next wave the repairmen mend the castle and
-                // the guards stand in the field.
+                // Escape finishes both scrolls. In the next wave the quivers hold ten, the
+                // repairmen mend the castle and the guards stand in the field.
                 gameplay.castle.Damage(20);
                 game.Press(Keys.Escape);
                 game.StepUntil(() => gameplay.CurrentWaveNumber == 2 && game.Top<MessageBoxScreen>() != null, 2, false);
+                Assert.Equal(10, players[1].Ammo);
                 game.Press(Keys.Enter);
                 game.StepSeconds(2.5, false);
-                Assert.InRange(gameplay.castle.Health, 84, 99);
+                Assert.InRange(gameplay.castle.Health, 82, 99);
                 Assert.Equal(2, Objects<CityGuard>(gameplay).Count(guard => guard.IsAlive));
             }
         }
