@@ -399,7 +399,7 @@ namespace ArrowInTheKnee.Tests
                 game.Press(Keys.Enter);
                 game.StepSeconds(0.3, false);
 
-                // The Patella Smasher: too dear at 149, an upsell at 150 that charges nothing.
+                // The Patella Smasher: too dear at 149; once affordable, an upsell that charges nothing.
                 one.Points = 149;
                 for (int i = 0; i < 5; i++)
                     game.Press(PlayerIndex.One, Buttons.DPadDown);
