@@ -5,10 +5,10 @@
 //   </SpriteSheet>
 // (paths relative to the list file) and imports each image with MonoGame's TextureImporter.
 // Each frame is named after its file name without the extension.
-using System;
 using System.IO;
 using System.Xml;
 using Microsoft.Xna.Framework.Content.Pipeline;
+using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
 
 namespace SpriteSheetPipeline
 {
@@ -21,35 +21,18 @@ namespace SpriteSheetPipeline
             var document = new XmlDocument();
             document.Load(filename);
 
-            XmlElement root = document.DocumentElement;
-            if (root == null || root.Name != "SpriteSheet")
-                throw new InvalidContentException("Expected a <SpriteSheet> root element.", new ContentIdentity(filename));
-
             string baseDirectory = Path.GetDirectoryName(Path.GetFullPath(filename));
             var textureImporter = new TextureImporter();
-            var seen = new System.Collections.Generic.HashSet<string>(StringComparer.Ordinal);
 
-            foreach (XmlNode node in root.ChildNodes)
+            foreach (XmlNode node in document.DocumentElement.SelectNodes("Frame"))
             {
-                if (node.NodeType != XmlNodeType.Element)
-                    continue;
-                if (node.Name != "Frame")
-                    throw new InvalidContentException("Unexpected element <" + node.Name + ">; only <Frame> is allowed.", new ContentIdentity(filename));
-
-                string relative = node.InnerText.Trim().Replace('\\', '/');
-                string path = Path.GetFullPath(Path.Combine(baseDirectory, relative));
-                string name = Path.GetFileNameWithoutExtension(path);
-
-                if (!File.Exists(path))
-                    throw new InvalidContentException("Frame image not found: " + relative, new ContentIdentity(filename));
-                if (!seen.Add(name))
-                    throw new InvalidContentException("Two frames are named \"" + name + "\".", new ContentIdentity(filename));
+                string path = Path.GetFullPath(Path.Combine(baseDirectory, node.InnerText.Trim()));
 
                 // Rebuild the sheet whenever one of its images changes.
                 context.AddDependency(path);
 
-                var texture = (Microsoft.Xna.Framework.Content.Pipeline.Graphics.TextureContent)textureImporter.Import(path, context);
-                result.Frames.Add(new SpriteSheetSourceFrame { Name = name, Texture = texture });
+                var texture = (TextureContent)textureImporter.Import(path, context);
+                result.Frames.Add(new SpriteSheetSourceFrame { Name = Path.GetFileNameWithoutExtension(path), Texture = texture });
             }
 
             return result;

@@ -26,10 +26,7 @@ namespace SpriteSheetPipeline
             foreach (SpriteSheetSourceFrame frame in input.Frames)
             {
                 frame.Texture.ConvertBitmapType(typeof(PixelBitmapContent<Color>));
-                var bitmap = (PixelBitmapContent<Color>)frame.Texture.Faces[0][0];
-                if (bitmap.Width + 2 * Padding > MaxWidth)
-                    throw new InvalidContentException("Frame \"" + frame.Name + "\" is wider than the sheet may be.");
-                bitmaps.Add(bitmap);
+                bitmaps.Add((PixelBitmapContent<Color>)frame.Texture.Faces[0][0]);
             }
 
             // Shelf packing, tallest first; ties keep list order so the result is stable.
@@ -62,19 +59,6 @@ namespace SpriteSheetPipeline
             for (int i = 0; i < bitmaps.Count; i++)
             {
                 BitmapContent.Copy(bitmaps[i], new Rectangle(0, 0, bitmaps[i].Width, bitmaps[i].Height), sheet, places[i]);
-            }
-
-            // Premultiply alpha as the default texture processing does, so the sheet blends like
-            // any other texture under SpriteBatch's default BlendState.AlphaBlend. Opaque pixels
-            // are unchanged.
-            for (int py = 0; py < sheetHeight; py++)
-            {
-                for (int px = 0; px < sheetWidth; px++)
-                {
-                    Color c = sheet.GetPixel(px, py);
-                    if (c.A != 255)
-                        sheet.SetPixel(px, py, new Color(c.R * c.A / 255, c.G * c.A / 255, c.B * c.A / 255, c.A));
-                }
             }
 
             var output = new SpriteSheetContent();
