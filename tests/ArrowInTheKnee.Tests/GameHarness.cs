@@ -113,6 +113,25 @@ namespace ArrowInTheKnee.Tests
             return Top<MainMenuScreen>();
         }
 
+        /// <summary>
+        /// Play Game from the main menu, the given pads joining on the instruction screen, then
+        /// select, as the README start command goes; returns the gameplay once it has loaded.
+        /// Full mode sets both trial flags false first, which also skips the tutorial.
+        /// </summary>
+        public GameplayScreen PlayGame(bool full, int seed, params PlayerIndex[] joining)
+        {
+            if (full)
+                Microsoft.Xna.Framework.GamerServices.Guide.IsTrialMode = ArrowInTheKneeGame.IsTrialMode = false;
+            ArrowInTheKneeGame.random = new Random(seed);
+            StartToMainMenu();
+            Press(Keys.Enter);
+            foreach (PlayerIndex player in joining)
+                Press(player, Buttons.A);
+            Press(Keys.Enter);
+            StepUntil(() => Top<GameplayScreen>() != null, 2);
+            return Top<GameplayScreen>();
+        }
+
         public GameScreen[] Screens { get { return Manager.GetScreens(); } }
 
         public T Top<T>() where T : GameScreen

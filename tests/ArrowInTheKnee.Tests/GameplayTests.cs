@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ArrowInTheKnee.GameObjects;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
@@ -481,14 +480,9 @@ namespace ArrowInTheKnee.Tests
         /// </summary>
         static GameplayScreen StartGameplay(GameHarness game, bool full, int seed = 1)
         {
-            if (full)
-                Guide.IsTrialMode = ArrowInTheKneeGame.IsTrialMode = false;
-            game.StartToMainMenu();
-            game.Press(Keys.Enter);
-            ArrowInTheKneeGame.random = new Random(seed);
-            game.Press(Keys.Enter);
+            GameplayScreen gameplay = game.PlayGame(full, seed);
             game.StepUntil(() => game.Top<MessageBoxScreen>() != null, 4);
-            return game.Screens.OfType<GameplayScreen>().Single();
+            return gameplay;
         }
 
         static TargetDummy LandedDummy(GameHarness game, GameplayScreen gameplay)

@@ -215,11 +215,7 @@ namespace ArrowInTheKnee.Tests
         {
             using (var game = new GameHarness())
             {
-                game.StartToMainMenu();
-                game.Press(Keys.Enter);
-                game.Press(Keys.Enter);
-                game.StepUntil(() => game.Top<GameplayScreen>() != null, 2);
-                GameplayScreen gameplay = game.Top<GameplayScreen>();
+                GameplayScreen gameplay = game.PlayGame(false, 1);
 
                 // The trial starts with the tutorial, whose box comes first.
                 game.StepUntil(() => game.Top<MessageBoxScreen>() != null, 2);

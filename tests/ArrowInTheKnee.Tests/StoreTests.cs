@@ -6,7 +6,6 @@ using ArrowInTheKnee.GameObjects;
 using ArrowInTheKnee.Screens;
 using ArrowInTheKnee.Store;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -480,16 +479,7 @@ namespace ArrowInTheKnee.Tests
         /// </summary>
         static GameplayScreen Play(GameHarness game, bool full, params PlayerIndex[] joining)
         {
-            ArrowInTheKneeGame.random = new Random(12);
-            if (full)
-                Guide.IsTrialMode = ArrowInTheKneeGame.IsTrialMode = false;
-            game.StartToMainMenu();
-            game.Press(Keys.Enter);
-            foreach (PlayerIndex player in joining)
-                game.Press(player, Buttons.A);
-            game.Press(Keys.Enter);
-            game.StepUntil(() => game.Top<GameplayScreen>() != null, 2);
-            GameplayScreen gameplay = game.Top<GameplayScreen>();
+            GameplayScreen gameplay = game.PlayGame(full, 12, joining);
             if (!full)
             {
                 game.StepUntil(() => game.Top<MessageBoxScreen>() != null, 2, false);
