@@ -34,6 +34,11 @@ namespace ArrowInTheKnee
             _backgroundTexture = _content.Load<Texture2D>(@"Bitmaps\Credits");
         }
 
+        public override void UnloadContent()
+        {
+            _content.Unload();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             // coveredByOtherScreen is always passed as false, so the base Update never sees this

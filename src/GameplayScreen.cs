@@ -369,9 +369,9 @@ namespace ArrowInTheKnee
                     AdvanceToNextWave();
                 }
                 
-                // A wave ends only when the spawner is done and no Baddie or Villager is live or
-                // held back by the cap. A retry forces entry regardless.
-                if ((_waveManager.WaveComplete && CountEnemyObjects(typeof(ArrowInTheKnee.GameObjects.Baddie)) == 0 && CountEnemyObjects(typeof(ArrowInTheKnee.GameObjects.Villager)) == 0 && CountObjectsNotAdded(typeof(ArrowInTheKnee.GameObjects.Baddie)) == 0) || _restartingWave)
+                // A wave ends only when the spawner is done and no Baddie or Villager is live,
+                // queued or held back by the cap. A retry forces entry regardless.
+                if ((_waveManager.WaveComplete && CountEnemyObjects(typeof(ArrowInTheKnee.GameObjects.Baddie)) == 0 && CountEnemyObjects(typeof(ArrowInTheKnee.GameObjects.Villager)) == 0 && CountObjectsNotAdded(typeof(ArrowInTheKnee.GameObjects.Baddie)) == 0 && CountObjectsNotAdded(typeof(ArrowInTheKnee.GameObjects.Villager)) == 0) || _restartingWave)
                 {
                     ShakeAllPlayerControllers(0.0f);
 
@@ -835,7 +835,9 @@ namespace ArrowInTheKnee
         {
             int objectCounter = 0;
 
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsNotAdded)
+            // Objects held back by the cap are back in _objectsToAdd, beside those queued since
+            // the last frame's add loop.
+            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsToAdd)
             {
                 if (typeOfObjectsToCount.IsAssignableFrom(gameObject.GetType()))
                     objectCounter++;

@@ -217,7 +217,9 @@ namespace ArrowInTheKnee
             }
             // Draw the message box text.
             spriteBatch.DrawString(font, _message, textPosition, Color.Black);
-            Vector2 currentPosition = Vector2.Zero;
+            // One row above the accept row's place, so a cancel row without an accept row still
+            // sits at the bottom of the box.
+            Vector2 currentPosition = new Vector2(textPosition.X, backgroundRectangle.Bottom - 32 - nextLine - markerSize.Y);
 
             if (null != _acceptText)
             {

@@ -173,7 +173,7 @@ namespace ArrowInTheKnee
             spriteBatch.DrawString(_storeFontBig, "Purchase", new Vector2(helpTextPosition.X + _aButtonTexture.Width * 1.1f, helpTextPosition.Y), Color.White);
             helpTextPosition.Y += yOffset;
             spriteBatch.Draw(_xButtonTexture, helpTextPosition, Color.White * TransitionAlpha);
-            spriteBatch.DrawString(_storeFontBig, "Help", new Vector2(helpTextPosition.X + _bButtonTexture.Width * 1.1f, helpTextPosition.Y), Color.White);
+            spriteBatch.DrawString(_storeFontBig, "Help", new Vector2(helpTextPosition.X + _xButtonTexture.Width * 1.1f, helpTextPosition.Y), Color.White);
             helpTextPosition.Y += yOffset;
             spriteBatch.Draw(_bButtonTexture, helpTextPosition, Color.White * TransitionAlpha);
             spriteBatch.DrawString(_storeFontBig, "Finish", new Vector2(helpTextPosition.X + _bButtonTexture.Width * 1.1f, helpTextPosition.Y), Color.White);

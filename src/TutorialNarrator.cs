@@ -47,7 +47,12 @@ namespace ArrowInTheKnee
 
             if (GameOptions.SfxEnabled)
             {
-                // A fresh instance per line, so CurrentlySpeaking tracks only the latest line.
+                // A fresh instance per line, so CurrentlySpeaking tracks only the latest line. The
+                // previous line's instance is released first.
+                if (null != _currentSpeakingLine)
+                {
+                    _currentSpeakingLine.Dispose();
+                }
                 _currentSpeakingLine = line.CreateInstance();
                 _currentSpeakingLine.Play();
             }

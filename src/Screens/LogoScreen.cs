@@ -13,6 +13,7 @@ namespace ArrowInTheKnee.Screens
       
         #region Fields
 
+        ContentManager _content;
         Texture2D _backgroundTexture;
 
         TimeSpan _timeDisplayed = TimeSpan.Zero;
@@ -41,10 +42,14 @@ namespace ArrowInTheKnee.Screens
         /// </summary>
         public override void LoadContent()
         {
-            // A new ContentManager is created here and is never unloaded, so the logo texture
-            // stays loaded after the screen exits.
-            ContentManager content = new ContentManager(ScreenManager.Game.Services, "Content");
-            _backgroundTexture = content.Load<Texture2D>("Bitmaps\\Logo");
+            // The screen's own ContentManager, unloaded with the logo texture when the screen exits.
+            _content = new ContentManager(ScreenManager.Game.Services, "Content");
+            _backgroundTexture = _content.Load<Texture2D>("Bitmaps\\Logo");
+        }
+
+        public override void UnloadContent()
+        {
+            _content.Unload();
         }
 
         #endregion
