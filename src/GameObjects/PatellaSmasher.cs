@@ -233,10 +233,12 @@ namespace ArrowInTheKnee.GameObjects
         {
             base.RemoveFromGame();
             
-            // The charge sounds are stopped even when sound effects are off. This keeps a looping
-            // hold instance from outliving the beam.
+            // The charge sounds are stopped and released even when sound effects are off. This
+            // keeps a looping hold instance from outliving the beam.
             _startChargeInstance.Stop();
             _holdChargeInstance.Stop();
+            _startChargeInstance.Dispose();
+            _holdChargeInstance.Dispose();
         }
 
         public void UpdateAim(Vector2 position, Vector2 aim)
