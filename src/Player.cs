@@ -551,9 +551,9 @@ namespace ArrowInTheKnee
 
                     // Charged arrows are new objects; normal arrows come from the pool.
                     if (_onPowerPotion || Player.PlayerState.PowerKnocked == CurrentPlayerState)
-                        _game.AddObject(new ArrowCharged(_game, Position + FiringOffset, new Vector2((float)aim.X * MaxArrowPower, (float)-aim.Y * MaxArrowPower), this));
+                        _game.AddObject(new ArrowCharged(_game, Position + FiringOffset, new Vector2(aim.X * MaxArrowPower, -aim.Y * MaxArrowPower), this));
                     else
-                        _game.AddObject(_game.ArrowPoolInstance.GetNewArrow(Position + FiringOffset, new Vector2((float)aim.X * MaxArrowPower, (float)-aim.Y * MaxArrowPower), this));
+                        _game.AddObject(_game.ArrowPoolInstance.GetNewArrow(Position + FiringOffset, new Vector2(aim.X * MaxArrowPower, -aim.Y * MaxArrowPower), this));
 
                     CurrentPlayerState = Player.PlayerState.Ready;
                     Ammo--;
@@ -597,11 +597,11 @@ namespace ArrowInTheKnee
                 switch (Inventory.CurrentItemType)
                 {
                     case ItemType.IceArrow:
-                        _game.AddObject(new ArrowIce(_game, Position + FiringOffset, new Vector2((float)gamePadState.ThumbSticks.Left.X * MaxArrowPower, (float)-gamePadState.ThumbSticks.Left.Y * MaxArrowPower), this));
+                        _game.AddObject(new ArrowIce(_game, Position + FiringOffset, new Vector2(gamePadState.ThumbSticks.Left.X * MaxArrowPower, -gamePadState.ThumbSticks.Left.Y * MaxArrowPower), this));
                         Inventory.IceArrowCount--;
                         break;
                     case ItemType.TarArrow:
-                        _game.AddObject(new ArrowTar(_game, Position + FiringOffset, new Vector2((float)gamePadState.ThumbSticks.Left.X * MaxArrowPower, (float)-gamePadState.ThumbSticks.Left.Y * MaxArrowPower), this));
+                        _game.AddObject(new ArrowTar(_game, Position + FiringOffset, new Vector2(gamePadState.ThumbSticks.Left.X * MaxArrowPower, -gamePadState.ThumbSticks.Left.Y * MaxArrowPower), this));
                         Inventory.TarArrowCount--;
                         break;
                     case ItemType.PowerPotion:

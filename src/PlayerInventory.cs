@@ -142,7 +142,7 @@ namespace ArrowInTheKnee
             get
             {
                 // 250 ms faster per level: level 1 gives 2250 ms; level 10 would reach zero.
-                return TimeSpan.FromMilliseconds(2500f - (float)ReloadLevel * 250f);
+                return TimeSpan.FromMilliseconds(2500f - ReloadLevel * 250f);
             }
         }
 
@@ -174,7 +174,7 @@ namespace ArrowInTheKnee
             
             do
             {
-                 CurrentItemType = (ItemType)CurrentItemType + 1;
+                 CurrentItemType = CurrentItemType + 1;
                  ++tryCount;
                  if (CurrentItemType > (ItemType)NumItemTypes)
                  {
@@ -204,7 +204,7 @@ namespace ArrowInTheKnee
 
             do
             {
-                CurrentItemType = (ItemType)CurrentItemType - 1;
+                CurrentItemType = CurrentItemType - 1;
                 ++tryCount;
                 if (CurrentItemType == ItemType.None)
                 {

@@ -474,11 +474,11 @@ namespace ArrowInTheKnee
             int numToSpawn;
             if (_oddNumberedSpawn)
             {
-                numToSpawn = (int)Math.Ceiling((double)numSpawning); // make odd numbered spawns bigger
+                numToSpawn = (int)Math.Ceiling(numSpawning); // make odd numbered spawns bigger
             }
             else
             {
-                numToSpawn = (int)Math.Floor((double)numSpawning);
+                numToSpawn = (int)Math.Floor(numSpawning);
             }
             _oddNumberedSpawn = !_oddNumberedSpawn; // alternate between odd/even spawns
 
@@ -556,11 +556,11 @@ namespace ArrowInTheKnee
                 int numToSpawn;
                 if (_oddNumberedSpawn)
                 {
-                    numToSpawn = (int)Math.Ceiling((double)numSpawning); // make odd numbered spawns bigger
+                    numToSpawn = (int)Math.Ceiling(numSpawning); // make odd numbered spawns bigger
                 }
                 else
                 {
-                    numToSpawn = (int)Math.Floor((double)numSpawning);
+                    numToSpawn = (int)Math.Floor(numSpawning);
                 }
                 _oddNumberedSpawn = !_oddNumberedSpawn; // alternate between odd/even spawns
 

@@ -74,7 +74,7 @@ namespace ArrowInTheKnee.GameObjects
         {
             _owner = owner;
             _stuckInObject = null;
-            Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
+            Rotation = (float)Math.Atan2(Velocity.Y, Velocity.X);
             _stuckInGround = false;
             // Y coordinate of the ground; base physics is assumed to zero the vertical velocity
             // there, which Update treats as landing.
@@ -94,7 +94,7 @@ namespace ArrowInTheKnee.GameObjects
             _stuckInGround = false;
             _justHitGround = false;
             _stuckTimer.Reset();
-            Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
+            Rotation = (float)Math.Atan2(Velocity.Y, Velocity.X);
             IsAlive = true;
             IsOutOfGame = false;
             _stuckInGround = false;
@@ -153,7 +153,7 @@ namespace ArrowInTheKnee.GameObjects
             if (! _stuckInGround &&
                  Vector2.Zero != Velocity)
             {
-                Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
+                Rotation = (float)Math.Atan2(Velocity.Y, Velocity.X);
                 _numPerPixelChecksThisFrame = 0;
             }
         }

@@ -57,7 +57,7 @@ namespace ArrowInTheKnee.GameObjects
             {
                 if (!IsOnRoof)
                 {
-                    if (Position.Y > (float)this._game.castle.RoofHeight)
+                    if (Position.Y > this._game.castle.RoofHeight)
                     {
                         Velocity = new Vector2(0f, -ClimbingSpeed);
                         IsClimbing = true;
@@ -72,9 +72,9 @@ namespace ArrowInTheKnee.GameObjects
                 {
                     // These clamps keep a baddie on the roof from sinking below the roof line or
                     // the ground.
-                    if (Position.Y > (float)this._game.castle.RoofHeight)
+                    if (Position.Y > this._game.castle.RoofHeight)
                     {
-                        Position = new Vector2(Position.X, (float)this._game.castle.RoofHeight);
+                        Position = new Vector2(Position.X, this._game.castle.RoofHeight);
                         return;
                     }
                     if (Position.Y > GroundLevel)

@@ -28,7 +28,7 @@ namespace ArrowInTheKnee.GameObjects
             _color = Color.LightYellow;
             // Turns the sprite to face its direction of travel; a zero velocity gives an angle of
             // 0.
-            Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
+            Rotation = (float)Math.Atan2(Velocity.Y, Velocity.X);
         }
 
         public override void Update(GameTime gameTime)
@@ -39,7 +39,7 @@ namespace ArrowInTheKnee.GameObjects
             // health; with health 1 that is DamagePerHit in full.
             if(260 > Position.X)
             {
-                int damage = (int)((float)DamagePerHit * (float)Health / InitialHealth);
+                int damage = (int)((float)DamagePerHit * Health / InitialHealth);
                 _game.castle.Damage(damage);
                 RemoveFromGame();
             }
@@ -86,10 +86,10 @@ namespace ArrowInTheKnee.GameObjects
 
             //In case the the below doesn't work...
             _color = Color.LightYellow;
-            Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
+            Rotation = (float)Math.Atan2(Velocity.Y, Velocity.X);
 
             //and awesome spinny time
-            _rotationalVelocity = (float)0.03;
+            _rotationalVelocity = 0.03f;
         }
 
         public override void CollisionCheck(GameObject otherObj)
@@ -152,7 +152,7 @@ namespace ArrowInTheKnee.GameObjects
             _objectSprite = new Sprite(_spriteName, _collisionData, initialPosition);
             CollisionRectangle = new Rectangle((int)Position.X, (int)Position.Y - ObjectCharacter.Height,
                 ObjectCharacter.Width, ObjectCharacter.Height);
-            Rotation = (float)Math.Atan2((double)Velocity.Y, (double)Velocity.X);
+            Rotation = (float)Math.Atan2(Velocity.Y, Velocity.X);
         }
 
         public override void CollisionCheck(GameObject otherObj)

@@ -250,7 +250,7 @@ namespace ArrowInTheKnee.GameObjects
             // from Atan2(0, 0).
             if (Vector2.Zero == _aim)
             {
-                _aim = new Vector2((float)Math.Cos((double)_owner.Rotation), (float)-Math.Sin((double)_owner.Rotation));
+                _aim = new Vector2((float)Math.Cos(_owner.Rotation), (float)-Math.Sin(_owner.Rotation));
             }
             Rotation = (float)Math.Atan2(-_aim.Y, _aim.X);
         }

@@ -537,7 +537,7 @@ namespace ArrowInTheKnee.GameObjects
             int x = ArrowInTheKneeGame.random.Next(_flyingArea.Left, _flyingArea.Right);
             int y = ArrowInTheKneeGame.random.Next(_flyingArea.Top, _flyingArea.Bottom);
 
-            return new Vector2((float)x, (float)y);
+            return new Vector2(x, y);
         }
     }
 }

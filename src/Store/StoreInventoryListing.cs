@@ -64,7 +64,7 @@ namespace ArrowInTheKnee.Store
             _scroll = scroll;
             _listingIndex = listingIndex;
             // Index n is drawn at 55*n below the top of the scroll, so index 0 sits at the top.
-            _listingPosition = scrollPosition + new Vector2(0f, (float)listingIndex * ListingHeight);
+            _listingPosition = scrollPosition + new Vector2(0f, listingIndex * ListingHeight);
             _listingFont = listingFont;
 
             // The row centre is 27.5 (half of 55). The count and price are centred vertically on
@@ -74,7 +74,7 @@ namespace ArrowInTheKnee.Store
             // ListingIcon is virtual and is called here from the base constructor. A subclass must
             // therefore be able to return it before its own constructor runs.
             _iconPosition = new Vector2(_listingPosition.X + 34.800003f, _listingPosition.Y + 27.5f
-                - (float)ListingIcon.Height / 2f);
+                - ListingIcon.Height / 2f);
             _descriptionPosition = new Vector2(_listingPosition.X + 74.24f, _listingPosition.Y +
                 27.5f - listingFont.MeasureString("123").Y);
             _pricePosition = new Vector2(_listingPosition.X + 183.28f, _listingPosition.Y + 27.5f
