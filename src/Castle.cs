@@ -150,12 +150,12 @@ namespace ArrowInTheKnee
             // The target y is 700 + 3.3 × lost health, so at 0 health it is 1030. The sprite moves
             // 1 px per frame toward that, with a 1 px dead band to avoid jitter. For example, at
             // 50 health the target is 865.
-            if (this._castleSprite.Position.Y > 701 + 3.3f * (100 - _health))
+            if (this._castleSprite.Position.Y > 701 + 3.3f * (InitialHealth - _health))
             {
                 this._castleSprite.Position = new Vector2(0, this._castleSprite.Position.Y - 1);
             }
 
-            if (this._castleSprite.Position.Y < 700 + 3.3f * (100 - this._health))
+            if (this._castleSprite.Position.Y < 700 + 3.3f * (InitialHealth - this._health))
             {
                 this._castleSprite.Position = new Vector2(0, this._castleSprite.Position.Y + 1);
             }

@@ -728,7 +728,7 @@ namespace ArrowInTheKnee
 
             // Slots with a player pass input to that player. An empty slot joins on a fresh A or
             // Start press from its pad.
-            for (PlayerIndex index = (PlayerIndex)0; index <= (PlayerIndex)3; index++)
+            for (PlayerIndex index = PlayerIndex.One; index <= PlayerIndex.Four; index++)
             {
                 int indexAsInt = (int)index;
                 

@@ -573,7 +573,7 @@ namespace ArrowInTheKnee
             
 
             // activate item
-            if (input.IsNewKeyPress(Keys.H, playerIndex) || input.IsNewButtonPress(Buttons.Y, playerIndex) && 0 != Inventory.CurrentItemType)
+            if (input.IsNewKeyPress(Keys.H, playerIndex) || input.IsNewButtonPress(Buttons.Y, playerIndex) && ItemType.None != Inventory.CurrentItemType)
             {
                 // Shows the draw pose while an item is held.
                 CurrentPlayerState = Player.PlayerState.Knocked;

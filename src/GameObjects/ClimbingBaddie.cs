@@ -53,7 +53,7 @@ namespace ArrowInTheKnee.GameObjects
 
             // Left of x=260 the baddie climbs straight up at ClimbingSpeed until it reaches the
             // roof height. After that it counts as on the roof for good.
-            if (260f > Position.X && IsAlive)
+            if (Castle.Boundary > Position.X && IsAlive)
             {
                 if (!IsOnRoof)
                 {

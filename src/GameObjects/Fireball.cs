@@ -37,7 +37,7 @@ namespace ArrowInTheKnee.GameObjects
 
             // At X below 260 it hits the castle and is removed. Damage scales with remaining
             // health; with health 1 that is DamagePerHit in full.
-            if(260 > Position.X)
+            if(Castle.Boundary > Position.X)
             {
                 int damage = (int)((float)DamagePerHit * Health / InitialHealth);
                 _game.castle.Damage(damage);

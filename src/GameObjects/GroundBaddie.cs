@@ -35,7 +35,7 @@ namespace ArrowInTheKnee.GameObjects
 			}
 
 			// Stop and attack the castle once it has been reached
-			if (260 > Position.X && !_game.castle.Destroyed)
+			if (Castle.Boundary > Position.X && !_game.castle.Destroyed)
 			{
 				WalkSpeed = 0;
 			    if (ReadyForAttack)

@@ -76,7 +76,7 @@ namespace ArrowInTheKnee.GameObjects
         protected override void PlayCreationSound()
         {
             // The creation line plays only while the castle has damage to mend.
-            if (GameOptions.SfxEnabled == true && _game.castle.Health < 100)
+            if (GameOptions.SfxEnabled == true && _game.castle.Health < Castle.InitialHealth)
             {
                 _createSound.Play();
             }
@@ -131,7 +131,7 @@ namespace ArrowInTheKnee.GameObjects
 
             // If the castle is damaged again after repairs finished, this repairman goes back to
             // repairing and faces its original way.
-            if (doneRepairing && _game.castle.Health < 100)
+            if (doneRepairing && _game.castle.Health < Castle.InitialHealth)
             {
                 this.doneRepairing = false;
                 this.ObjectCharacter.FlipSprite = false;
@@ -144,7 +144,7 @@ namespace ArrowInTheKnee.GameObjects
             }
 
             // Done repairing
-            if (_game.castle.Health == 100)
+            if (_game.castle.Health == Castle.InitialHealth)
             {
                 this.doneRepairing = true;
                 this.ObjectCharacter.FlipSprite = true;

@@ -69,15 +69,15 @@ namespace ArrowInTheKnee.Store
 
             // The row centre is 27.5 (half of 55). The count and price are centred vertically on
             // it, and the description ends at it. "123" is used only for the font's line height.
-            _countPosition = new Vector2(_listingPosition.X + 2.32f, _listingPosition.Y + 27.5f - 
+            _countPosition = new Vector2(_listingPosition.X + ListingWidth * CountOffset, _listingPosition.Y + ListingHeight / 2f - 
                 listingFont.MeasureString("123").Y / 2.0f);
             // ListingIcon is virtual and is called here from the base constructor. A subclass must
             // therefore be able to return it before its own constructor runs.
-            _iconPosition = new Vector2(_listingPosition.X + 34.800003f, _listingPosition.Y + 27.5f
+            _iconPosition = new Vector2(_listingPosition.X + ListingWidth * IconOffset, _listingPosition.Y + ListingHeight / 2f
                 - ListingIcon.Height / 2f);
-            _descriptionPosition = new Vector2(_listingPosition.X + 74.24f, _listingPosition.Y +
-                27.5f - listingFont.MeasureString("123").Y);
-            _pricePosition = new Vector2(_listingPosition.X + 183.28f, _listingPosition.Y + 27.5f
+            _descriptionPosition = new Vector2(_listingPosition.X + ListingWidth * DescriptionOffset, _listingPosition.Y +
+                ListingHeight / 2f - listingFont.MeasureString("123").Y);
+            _pricePosition = new Vector2(_listingPosition.X + ListingWidth * PriceOffset, _listingPosition.Y + ListingHeight / 2f
                 - listingFont.MeasureString("123").Y / 2.0f);
         }
 
@@ -94,8 +94,8 @@ namespace ArrowInTheKnee.Store
             if (Selected)
             {
                 // Draw box around listing
-                Rectangle boxRectangle = new Rectangle((int)_listingPosition.X - 0, (int)_listingPosition.Y - 0,
-                    232, 55);
+                Rectangle boxRectangle = new Rectangle((int)_listingPosition.X, (int)_listingPosition.Y,
+                    (int)ListingWidth, (int)ListingHeight);
                 Color boxColor = new Color(.5f, .5f, .5f, .5f);
                 sb.Draw(_selectedListingBox, boxRectangle, boxColor);
             }
@@ -104,8 +104,8 @@ namespace ArrowInTheKnee.Store
             // over the highlight and has black text.
             if (Disabled)
             {
-                Rectangle boxRectangle = new Rectangle((int)_listingPosition.X - 0, (int)_listingPosition.Y - 0,
-                    232, 55);
+                Rectangle boxRectangle = new Rectangle((int)_listingPosition.X, (int)_listingPosition.Y,
+                    (int)ListingWidth, (int)ListingHeight);
                 Color boxColor = new Color(0f, 0f, 0f, 0.3f);
                 sb.Draw(_selectedListingBox, boxRectangle, boxColor);
                 textColor = Color.Black * transitionAlpha; 
