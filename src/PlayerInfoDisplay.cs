@@ -100,31 +100,31 @@ namespace ArrowInTheKnee
 			_currentItem = ItemType.None;
 			_itemImage = null;
 
-			// Despite its name, this is the y coordinate: 5 below the top of the safe area.
-			float horizOffset = titleSafeArea.Top + 5f;
+			// 5 below the top of the safe area.
+			float panelTop = titleSafeArea.Top + 5f;
 			const float initialX = 400;
 			// Player One's x is the safe-area centre minus 400, and each next player is 200
 			// further right. With a centre of 640 that gives 240, 440, 640 and 840.
-			float screenWidth = titleSafeArea.Center.X - initialX;
+			float firstPanelX = titleSafeArea.Center.X - initialX;
 			const float infoPanelSpacing = 200;
 
 			switch (_playerIndex)
 			{
 				case PlayerIndex.One:
 					_color = new Color(0.3f, 0.3f, 1.0f);
-					_screenLocation = new Vector2(screenWidth, horizOffset);
+					_screenLocation = new Vector2(firstPanelX, panelTop);
 					break;
 				case PlayerIndex.Two:
 					_color = new Color(1.0f, 0.3f, 0.3f);
-					_screenLocation = new Vector2(screenWidth + infoPanelSpacing, horizOffset);
+					_screenLocation = new Vector2(firstPanelX + infoPanelSpacing, panelTop);
 					break;
 				case PlayerIndex.Three:
 					_color = new Color(0.3f, 1.0f, 0.3f);
-					_screenLocation = new Vector2(screenWidth + (infoPanelSpacing*2), horizOffset);
+					_screenLocation = new Vector2(firstPanelX + (infoPanelSpacing*2), panelTop);
 					break;
 				case PlayerIndex.Four:
 					_color = new Color(1.0f, 1.0f, 0.3f);
-					_screenLocation = new Vector2(screenWidth + (infoPanelSpacing*3), horizOffset);
+					_screenLocation = new Vector2(firstPanelX + (infoPanelSpacing*3), panelTop);
 					break;
 			}
 

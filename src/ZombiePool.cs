@@ -31,8 +31,8 @@ namespace ArrowInTheKnee
         /// </summary>
         public Zombie GetNewZombie(Vector2 initialPosition, float difficultyFactor, bool crawlFromUnderground)
         {
-            int result = _nextZombieAvailable;
-            _zombiePool[result].Initialize(initialPosition, difficultyFactor, crawlFromUnderground);
+            int zombieIndex = _nextZombieAvailable;
+            _zombiePool[zombieIndex].Initialize(initialPosition, difficultyFactor, crawlFromUnderground);
 
             ++this._nextZombieAvailable;
 
@@ -41,7 +41,7 @@ namespace ArrowInTheKnee
                 _nextZombieAvailable = 0;
             }
 
-            return _zombiePool[result];
+            return _zombiePool[zombieIndex];
         }
     }
 }

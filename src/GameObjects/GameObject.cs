@@ -52,7 +52,7 @@ namespace ArrowInTheKnee.GameObjects
 		/// Applied as the velocity on Kill: no sideways motion and a small upward hop before
 		/// gravity pulls the body down.
 		/// </summary>
-		private Vector2 _deathLaunchAngle = new Vector2(0, -3); // The angle of launch when dying
+		private Vector2 _deathLaunchVelocity = new Vector2(0, -3); // The velocity of launch when dying
 
         private static string _iceSpriteName = "Ice";
         private bool _frozen;
@@ -627,7 +627,7 @@ namespace ArrowInTheKnee.GameObjects
 			if (!IsAlive) return;
 
 			IsAlive = false;
-			Velocity = _deathLaunchAngle;
+			Velocity = _deathLaunchVelocity;
 
 			PlayDeathSound();
 		}

@@ -272,9 +272,9 @@ namespace ArrowInTheKnee.GameObjects
             }
             else
             {
-                float t1Inverse = 1 / ray.Direction.X;
-                float tempT1 = (rectangle.Left - ray.Position.X) * t1Inverse;
-                float tempT2 = (rectangle.Right - ray.Position.X) * t1Inverse;
+                float inverseDirectionX = 1 / ray.Direction.X;
+                float tempT1 = (rectangle.Left - ray.Position.X) * inverseDirectionX;
+                float tempT2 = (rectangle.Right - ray.Position.X) * inverseDirectionX;
                 // Swapping makes tempT1 the entry and tempT2 the exit when the ray points in the
                 // negative direction.
                 if (tempT1 > tempT2)
@@ -303,9 +303,9 @@ namespace ArrowInTheKnee.GameObjects
             }
             else
             {
-                float t2Inverse = 1 / ray.Direction.Y;
-                float tempT1 = (rectangle.Top - ray.Position.Y) * t2Inverse;
-                float tempT2 = (rectangle.Bottom - ray.Position.Y) * t2Inverse;
+                float inverseDirectionY = 1 / ray.Direction.Y;
+                float tempT1 = (rectangle.Top - ray.Position.Y) * inverseDirectionY;
+                float tempT2 = (rectangle.Bottom - ray.Position.Y) * inverseDirectionY;
                 if (tempT1 > tempT2)
                 {
                     float tempA = tempT1;

@@ -54,9 +54,9 @@ namespace ArrowInTheKnee.GameObjects
             _sprite1Name = "RepairManP1";
             _sprite2Name = "RepairManP2";
             // Collision data comes from the first sprite only and is used for both frames.
-            Texture2D heightMapTexture = content.Load<Texture2D>(@"Bitmaps\" + _sprite1Name);
-            Color[] colorOfPixels = new Color[heightMapTexture.Width * heightMapTexture.Height];
-            heightMapTexture.GetData<Color>(colorOfPixels);
+            Texture2D collisionTexture = content.Load<Texture2D>(@"Bitmaps\" + _sprite1Name);
+            Color[] colorOfPixels = new Color[collisionTexture.Width * collisionTexture.Height];
+            collisionTexture.GetData<Color>(colorOfPixels);
             _collisionData = new CollisionData(colorOfPixels);
 
             _createSound = content.Load<SoundEffect>(@"Sounds\RepairmanCreate").CreateInstance();

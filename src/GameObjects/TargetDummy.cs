@@ -68,9 +68,9 @@ namespace ArrowInTheKnee.GameObjects
 			_spriteName = "Target";
 
 			// The whole target bitmap's pixels become the collision mask used for per-pixel hits.
-			Texture2D spriteSheet = content.Load<Texture2D>("Bitmaps\\Target");
-			Color[] spritePixelArray = new Color[spriteSheet.Width * spriteSheet.Height];
-			spriteSheet.GetData(spritePixelArray);
+			Texture2D targetTexture = content.Load<Texture2D>("Bitmaps\\Target");
+			Color[] spritePixelArray = new Color[targetTexture.Width * targetTexture.Height];
+			targetTexture.GetData(spritePixelArray);
 			_collisionData = new CollisionData(spritePixelArray);
 		}
 

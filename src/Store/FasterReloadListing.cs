@@ -15,7 +15,7 @@ namespace ArrowInTheKnee.Store
 		const int PoweredUpMaxLevel = 9;
 
 		// Images this specific listing holds
-		static Texture2D _expandQuiverIcon;
+		static Texture2D _fasterReloadIcon;
 
 		#region Initialization
 		public FasterReloadListing(StoreScreen storeScreen, StoreInventoryScroll scroll, Vector2 scrollPosition,
@@ -26,7 +26,7 @@ namespace ArrowInTheKnee.Store
 
 		public static void LoadContent(ContentManager content)
 		{
-			_expandQuiverIcon = content.Load<Texture2D>("Bitmaps\\Reload");
+			_fasterReloadIcon = content.Load<Texture2D>("Bitmaps\\Reload");
 		}
 		#endregion Initialization
 
@@ -43,7 +43,7 @@ namespace ArrowInTheKnee.Store
 		{
 			get
 			{
-				return _expandQuiverIcon;
+				return _fasterReloadIcon;
 			}
 		}
 

@@ -47,7 +47,7 @@ namespace ArrowInTheKnee.Store
 
 		Vector2 _listingOffset = new Vector2(45f, 40.0f);
 
-		static SoundEffect _purchaseListing;
+		static SoundEffect _purchaseSound;
 		#endregion Fields
 
 		#region Initialization
@@ -126,7 +126,7 @@ namespace ArrowInTheKnee.Store
 		{
 			_scrollTexture = content.Load<Texture2D>(_scrollTexturePath);
 			_coinTexture = content.Load<Texture2D>(_coinTexturePath);
-			_purchaseListing = content.Load<SoundEffect>("Sounds\\StorePurchase");
+			_purchaseSound = content.Load<SoundEffect>("Sounds\\StorePurchase");
 		}
 
 		public bool IsDismissed
@@ -266,7 +266,7 @@ namespace ArrowInTheKnee.Store
 				{
 					_scrollListings[_selectedListing].PurchaseListing();
 					if(GameOptions.SfxEnabled)
-						_purchaseListing.Play();
+						_purchaseSound.Play();
 				}
 				else if (!_manuallyDismissed)
 				{
