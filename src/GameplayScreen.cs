@@ -172,9 +172,9 @@ namespace ArrowInTheKnee
 
                 int numDeadRepairmen = 0;
 
-                foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _friendliesInGame)
+                foreach (GameObject gameObject in _friendliesInGame)
                 {
-                    if (gameObject is ArrowInTheKnee.GameObjects.Repairman && !gameObject.IsAlive)
+                    if (gameObject is Repairman && !gameObject.IsAlive)
                         numDeadRepairmen++;
                 }
 
@@ -226,48 +226,48 @@ namespace ArrowInTheKnee
             
             Jukebox.LoadAllSongs(_content);
 
-            ArrowInTheKnee.GameObjects.Arrow.LoadContent();
-            ArrowInTheKnee.GameObjects.ArrowCharged.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.ArrowIce.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.ArrowTar.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.PatellaSmasher.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.ArrowStandard.LoadContent(_content);
+            Arrow.LoadContent();
+            ArrowCharged.LoadContent(_content);
+            ArrowIce.LoadContent(_content);
+            ArrowTar.LoadContent(_content);
+            PatellaSmasher.LoadContent(_content);
+            ArrowStandard.LoadContent(_content);
             Backdrop.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Brute.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Bush.LoadContent(_content);
+            Brute.LoadContent(_content);
+            Bush.LoadContent(_content);
             Castle.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.CityGuard.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Dirt.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.DragonStandard.LoadContent(_content);
-            ArrowInTheKnee.Store.ExpandQuiverListing.LoadContent(_content);
-            ArrowInTheKnee.Store.FasterReloadListing.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.FireballStandard.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.GameCharacter.LoadContent(_content);
-			ArrowInTheKnee.Graphics.GraphicsCharacter.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Grunt.LoadContent(_content);
-            ArrowInTheKnee.Store.IceArrowListing.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Ninja.LoadContent(_content);
-            ArrowInTheKnee.Store.PatellaSmasherListing.LoadContent(_content);
+            CityGuard.LoadContent(_content);
+            Dirt.LoadContent(_content);
+            DragonStandard.LoadContent(_content);
+            ExpandQuiverListing.LoadContent(_content);
+            FasterReloadListing.LoadContent(_content);
+            FireballStandard.LoadContent(_content);
+            GameCharacter.LoadContent(_content);
+			GraphicsCharacter.LoadContent(_content);
+            Grunt.LoadContent(_content);
+            IceArrowListing.LoadContent(_content);
+            Ninja.LoadContent(_content);
+            PatellaSmasherListing.LoadContent(_content);
             Player.LoadContent(_content);
             PlayerInfoDisplay.LoadContent(ScreenManager.GraphicsDevice, _content);
-            ArrowInTheKnee.Store.PowerPotionListing.LoadContent(_content);
+            PowerPotionListing.LoadContent(_content);
             ProgressBar.LoadContent(ScreenManager.GraphicsDevice, _content);
-            ArrowInTheKnee.Store.RecruitGuardListing.LoadContent(_content);
-            ArrowInTheKnee.Store.RepairCastleListing.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Repairman.LoadContent(_content);
-            ArrowInTheKnee.Store.ResurrectPlayerListing.LoadContent(_content);
+            RecruitGuardListing.LoadContent(_content);
+            RepairCastleListing.LoadContent(_content);
+            Repairman.LoadContent(_content);
+            ResurrectPlayerListing.LoadContent(_content);
             ScoreSprite.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.ShadowDragon.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.ShadowFire.LoadContent(_content);
-            ArrowInTheKnee.Store.StoreInventoryListing.LoadContent(_content);
-            ArrowInTheKnee.Store.StoreInventoryScroll.LoadContent(ScreenManager.GraphicsDevice, _content);
-            ArrowInTheKnee.GameObjects.Glutton.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Tar.LoadContent(_content);
-            ArrowInTheKnee.Store.TarArrowListing.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.TargetDummy.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Villager.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.Zombie.LoadContent(_content);
-            ArrowInTheKnee.GameObjects.ZombieBrute.LoadContent(_content);
+            ShadowDragon.LoadContent(_content);
+            ShadowFire.LoadContent(_content);
+            StoreInventoryListing.LoadContent(_content);
+            StoreInventoryScroll.LoadContent(ScreenManager.GraphicsDevice, _content);
+            Glutton.LoadContent(_content);
+            Tar.LoadContent(_content);
+            TarArrowListing.LoadContent(_content);
+            TargetDummy.LoadContent(_content);
+            Villager.LoadContent(_content);
+            Zombie.LoadContent(_content);
+            ZombieBrute.LoadContent(_content);
 
             // Throws if ControllingPlayer has no value. This screen must be added with a
             // controlling player.
@@ -371,7 +371,7 @@ namespace ArrowInTheKnee
                 
                 // A wave ends only when the spawner is done and no Baddie or Villager is live,
                 // queued or held back by the cap. A retry forces entry regardless.
-                if ((_waveManager.WaveComplete && CountEnemyObjects(typeof(ArrowInTheKnee.GameObjects.Baddie)) == 0 && CountEnemyObjects(typeof(ArrowInTheKnee.GameObjects.Villager)) == 0 && CountObjectsNotAdded(typeof(ArrowInTheKnee.GameObjects.Baddie)) == 0 && CountObjectsNotAdded(typeof(ArrowInTheKnee.GameObjects.Villager)) == 0) || _restartingWave)
+                if ((_waveManager.WaveComplete && CountEnemyObjects(typeof(Baddie)) == 0 && CountEnemyObjects(typeof(Villager)) == 0 && CountObjectsNotAdded(typeof(Baddie)) == 0 && CountObjectsNotAdded(typeof(Villager)) == 0) || _restartingWave)
                 {
                     ShakeAllPlayerControllers(0.0f);
 
@@ -400,7 +400,7 @@ namespace ArrowInTheKnee
                             // instead of the store.
                             if (30 == _currentWave)
                             {
-                                LoadingScreen.Load(ScreenManager, false, null, new GameScreen[] { new BackgroundScreen(), new MainMenuScreen(), new CreditsScreen(), new ArrowInTheKnee.Screens.VictoryScreen(_players) });
+                                LoadingScreen.Load(ScreenManager, false, null, new GameScreen[] { new BackgroundScreen(), new MainMenuScreen(), new CreditsScreen(), new VictoryScreen(_players) });
                             }
                             else
                             {
@@ -448,10 +448,10 @@ namespace ArrowInTheKnee
                     // _objectsToAdd.
                     _objectsNotAdded.Clear();
                     
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsToAdd)
+                    foreach (GameObject gameObject in _objectsToAdd)
                     {
                         //only actually add the GameObject to the game if 1) the GameObject is vital (in which case we always add it) or 2) we haven't hit the threshold yet
-                        if (gameObject is ArrowInTheKnee.GameObjects.Arrow || gameObject is ArrowInTheKnee.GameObjects.PatellaSmasher || gameObject is ArrowInTheKnee.GameObjects.Fireball || gameObject is ArrowInTheKnee.GameObjects.Bush || MaxObjectsInGame > this._friendliesInGame.Count + this._enemiesInGame.Count)
+                        if (gameObject is Arrow || gameObject is PatellaSmasher || gameObject is Fireball || gameObject is Bush || MaxObjectsInGame > this._friendliesInGame.Count + this._enemiesInGame.Count)
                         {
                             // Anything arrow-killable counts as an enemy even if it is not a
                             // Baddie, so the two lists decide which collision checks run.
@@ -474,24 +474,24 @@ namespace ArrowInTheKnee
 
                     // Held-back objects go to the front of the next frame's queue, ahead of
                     // anything added later.
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsNotAdded)
+                    foreach (GameObject gameObject in _objectsNotAdded)
                     {
                         _objectsToAdd.Add(gameObject);
                     }
 
                     #region Friendlies handling
 
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _friendliesInGame)
+                    foreach (GameObject gameObject in _friendliesInGame)
                     {
                         gameObject.Update(gameTime);
                         
                         //Check collision with enemies if object is alive
                         if (gameObject.IsAlive)
                         {
-                            foreach (ArrowInTheKnee.GameObjects.GameObject enemyGameObject in _enemiesInGame)
+                            foreach (GameObject enemyGameObject in _enemiesInGame)
                             {
                                 // Tar also tests against enemies that arrows cannot kill.
-                                if (enemyGameObject.IsAlive && ((enemyGameObject.CanBeKilledByArrows) || gameObject is ArrowInTheKnee.GameObjects.Tar))
+                                if (enemyGameObject.IsAlive && ((enemyGameObject.CanBeKilledByArrows) || gameObject is Tar))
                                 {
                                     // The rectangle test is only a broad filter. CollisionCheck
                                     // decides what the hit does.
@@ -507,9 +507,9 @@ namespace ArrowInTheKnee
                         // hardpoint stay valid for resurrection.
                         if (gameObject.IsOutOfGame && !(gameObject is Player))
                         {
-                            if (gameObject is ArrowInTheKnee.GameObjects.CityGuard)
+                            if (gameObject is CityGuard)
                                 NumCityGuardsInGame--;
-                            else if (gameObject is ArrowInTheKnee.GameObjects.Repairman)
+                            else if (gameObject is Repairman)
                                 NumRepairmenInGame--;
 
                             _objectsToRemove.Add(gameObject);
@@ -520,7 +520,7 @@ namespace ArrowInTheKnee
 
                     #region Enemies handling
 
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in this._enemiesInGame)
+                    foreach (GameObject gameObject in this._enemiesInGame)
                     {
                         gameObject.Update(gameTime);
                         
@@ -529,7 +529,7 @@ namespace ArrowInTheKnee
                         {
                             // Enemies check against friendlies on their own, so each side's
                             // CollisionCheck sees a pair that overlaps.
-                            foreach (ArrowInTheKnee.GameObjects.GameObject friendlyGameObject in _friendliesInGame)
+                            foreach (GameObject friendlyGameObject in _friendliesInGame)
                             {
                                 if (friendlyGameObject.IsAlive)
                                 {
@@ -549,17 +549,17 @@ namespace ArrowInTheKnee
                     
                     // Damage is applied only after every collision this frame is recorded. Objects
                     // updated late in the loop then see the same state as those updated early.
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _friendliesInGame)
+                    foreach (GameObject gameObject in _friendliesInGame)
                     {
                         gameObject.ProcessDamage();
                     }
 
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _enemiesInGame)
+                    foreach (GameObject gameObject in _enemiesInGame)
                     {
                         gameObject.ProcessDamage();
                     }
 
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsToRemove)
+                    foreach (GameObject gameObject in _objectsToRemove)
                     {
                         // An object is in only one of the two lists, so one Remove is enough.
                         if (_friendliesInGame.Contains(gameObject))
@@ -600,7 +600,7 @@ namespace ArrowInTheKnee
             if (DistantDragonsToDraw)
             {
                 int numApproachingDragonsStillToDraw = 0;
-                foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _enemiesInGame)
+                foreach (GameObject gameObject in _enemiesInGame)
                 {
                     if (gameObject is Dragon && ((Dragon)gameObject).IsApproachingCastle)
                     {
@@ -613,13 +613,13 @@ namespace ArrowInTheKnee
                 // by the cap. This keeps one from flashing in front of the castle.
                 if (numApproachingDragonsStillToDraw == 0)
                 {
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsToAdd)
+                    foreach (GameObject gameObject in _objectsToAdd)
                     {
                         if (gameObject is Dragon && ((Dragon)gameObject).IsApproachingCastle)
                             numApproachingDragonsStillToDraw++;
                     }
 
-                    foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsNotAdded)
+                    foreach (GameObject gameObject in _objectsNotAdded)
                     {
                         if (gameObject is Dragon && ((Dragon)gameObject).IsApproachingCastle)
                             numApproachingDragonsStillToDraw++;
@@ -645,7 +645,7 @@ namespace ArrowInTheKnee
             {
                 int numNinjasOnCastleStillToDraw = 0;
                 
-                foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _enemiesInGame)
+                foreach (GameObject gameObject in _enemiesInGame)
                 {
                     if (gameObject is Ninja && gameObject.IsAlive && ((Ninja)gameObject).IsOnRoof)
                     {
@@ -660,17 +660,17 @@ namespace ArrowInTheKnee
 
             castle.Draw(spriteBatch);
 
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _enemiesInGame)
+            foreach (GameObject gameObject in _enemiesInGame)
             {
                 // Enemies already drawn in the distant-dragon or roof-ninja passes are skipped
                 // here so they are not drawn twice.
                 if (gameObject.IsAlive && (!NinjasOnCastle || !(gameObject is Ninja) || !((Ninja)gameObject).IsOnRoof) && (!DistantDragonsToDraw || !(gameObject is Dragon) || !((Dragon)gameObject).IsApproachingCastle))
                     gameObject.Draw(spriteBatch);
             }
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _friendliesInGame)
+            foreach (GameObject gameObject in _friendliesInGame)
             {
                 // Players were drawn at their hardpoints. Arrows are drawn after the rubble.
-                if (gameObject.IsAlive && !(gameObject is Player) && !(gameObject is ArrowInTheKnee.GameObjects.Arrow))
+                if (gameObject.IsAlive && !(gameObject is Player) && !(gameObject is Arrow))
                     gameObject.Draw(spriteBatch);
             }
 
@@ -679,14 +679,14 @@ namespace ArrowInTheKnee
             castle.DrawRubble(spriteBatch);
 
             // Dead bodies and all arrows are drawn after the rubble so they are not hidden by it.
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _enemiesInGame)
+            foreach (GameObject gameObject in _enemiesInGame)
             {
                 if (!gameObject.IsAlive)
                     gameObject.Draw(spriteBatch);
             }
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _friendliesInGame)
+            foreach (GameObject gameObject in _friendliesInGame)
             {
-                if(!gameObject.IsAlive || gameObject is ArrowInTheKnee.GameObjects.Arrow)
+                if(!gameObject.IsAlive || gameObject is Arrow)
                     gameObject.Draw(spriteBatch);
             }
 
@@ -788,9 +788,9 @@ namespace ArrowInTheKnee
         /// Guards and repairmen over their caps are dropped silently. Everything else is queued and
         /// only enters the game on the next Update.
         /// </summary>
-        public void AddObject(ArrowInTheKnee.GameObjects.GameObject newObject)
+        public void AddObject(GameObject newObject)
         {
-            if (newObject is ArrowInTheKnee.GameObjects.CityGuard)
+            if (newObject is CityGuard)
             {
                 if (SpaceForMoreCityGuards)
                     NumCityGuardsInGame++;
@@ -798,7 +798,7 @@ namespace ArrowInTheKnee
                     return;
             }
 
-            if (newObject is ArrowInTheKnee.GameObjects.Repairman)
+            if (newObject is Repairman)
             {
                 if (SpaceForMoreRepairmen)
                     NumRepairmenInGame++;
@@ -820,7 +820,7 @@ namespace ArrowInTheKnee
         {
             int objectCounter = 0;
 
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _enemiesInGame)
+            foreach (GameObject gameObject in _enemiesInGame)
             {
                 // IsAssignableFrom counts subclasses too, so typeof(Baddie) also matches every
                 // dragon.
@@ -837,7 +837,7 @@ namespace ArrowInTheKnee
 
             // Objects held back by the cap are back in _objectsToAdd, beside those queued since
             // the last frame's add loop.
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsToAdd)
+            foreach (GameObject gameObject in _objectsToAdd)
             {
                 if (typeOfObjectsToCount.IsAssignableFrom(gameObject.GetType()))
                     objectCounter++;
@@ -933,22 +933,22 @@ namespace ArrowInTheKnee
 
             // Only projectiles and tar are cleared. Guards, repairmen and players carry over into
             // the next wave.
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _friendliesInGame) 
+            foreach (GameObject gameObject in _friendliesInGame) 
             {
-                if (gameObject is ArrowInTheKnee.GameObjects.Arrow || gameObject is ArrowInTheKnee.GameObjects.PatellaSmasher || gameObject is ArrowInTheKnee.GameObjects.Tar)
+                if (gameObject is Arrow || gameObject is PatellaSmasher || gameObject is Tar)
                     gameObject.RemoveFromGame();
             }
 
             // RemoveFromGame only flags objects. Update removes them from the lists once they
             // report being out of the game.
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _enemiesInGame)
+            foreach (GameObject gameObject in _enemiesInGame)
             {
                 gameObject.RemoveFromGame();
             }
 
             // Pending players and guards are kept so a join or a recruit made between waves is not
             // lost.
-            foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsNotAdded) // remove all pending objects from previous wave except players and guards
+            foreach (GameObject gameObject in _objectsNotAdded) // remove all pending objects from previous wave except players and guards
             {
                 if (!(gameObject is Player) && !(gameObject is CityGuard))
                     gameObject.RemoveFromGame();
@@ -975,15 +975,15 @@ namespace ArrowInTheKnee
                 BuyGameScreen gameOverScreen = new BuyGameScreen(message, "Buy some more arrows and continue your quest for survival", "Watch your precious castle get savaged by the undead");
                 ScreenManager.AddScreen(gameOverScreen);
 
-                foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _friendliesInGame) 
+                foreach (GameObject gameObject in _friendliesInGame) 
                 {
-                    if (gameObject is ArrowInTheKnee.GameObjects.CityGuard)
+                    if (gameObject is CityGuard)
                         gameObject.RemoveFromGame();
                 }
 
-                foreach (ArrowInTheKnee.GameObjects.GameObject gameObject in _objectsToAdd)
+                foreach (GameObject gameObject in _objectsToAdd)
                 {
-                    if (gameObject is ArrowInTheKnee.GameObjects.CityGuard)
+                    if (gameObject is CityGuard)
                         gameObject.RemoveFromGame();
                 }
             }

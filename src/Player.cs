@@ -58,7 +58,7 @@ namespace ArrowInTheKnee
         public readonly PlayerIndex playerIndex;
         public readonly Castle castleStandingOn;
 
-        private Player.PlayerState _currentPlayerState;
+        private PlayerState _currentPlayerState;
         private DateTime _reloadStart;
         private bool _arrowKnocked = false;
         private TimeSpan _arrowKnockedTime;
@@ -95,7 +95,7 @@ namespace ArrowInTheKnee
             set { Inventory.CurrentItemType = value; }
         }
 
-        private Player.PlayerState CurrentPlayerState
+        private PlayerState CurrentPlayerState
         {
             get { return _currentPlayerState; }
             // The sprite only changes on a real state change; the field is written either way.
@@ -103,13 +103,13 @@ namespace ArrowInTheKnee
             {
                 if (_currentPlayerState != value)
                 {
-                    if (Player.PlayerState.Ready == value)
+                    if (PlayerState.Ready == value)
                         _objectSprite.ChangeSpriteName(_slackSpriteName[(int)playerIndex]);
-                    else if (Player.PlayerState.Knocked == value)
+                    else if (PlayerState.Knocked == value)
                         _objectSprite.ChangeSpriteName(_shootSpriteName[(int)playerIndex]);
-                    else if (Player.PlayerState.PowerKnocked == value)
+                    else if (PlayerState.PowerKnocked == value)
                         _objectSprite.ChangeSpriteName(_powerShotSpriteName[(int)playerIndex]);
-                    else if (Player.PlayerState.Reloading == value)
+                    else if (PlayerState.Reloading == value)
                         _objectSprite.ChangeSpriteName(_reloadingSpriteName[(int)playerIndex]);
                 }
                 
@@ -136,9 +136,9 @@ namespace ArrowInTheKnee
                     _quiverSprite.ChangeSpriteName(_quiverSpriteName[(int)playerIndex]);
 
                 // The state check keeps a second zero from restarting the reload timer.
-                if (0 == _ammo && Player.PlayerState.Reloading != CurrentPlayerState)
+                if (0 == _ammo && PlayerState.Reloading != CurrentPlayerState)
                 {
-                    CurrentPlayerState = Player.PlayerState.Reloading;
+                    CurrentPlayerState = PlayerState.Reloading;
                     _reloadStart = DateTime.Now;
                 }
             }
@@ -332,7 +332,7 @@ namespace ArrowInTheKnee
             Inventory = new PlayerInventory(pid);
             Points = Inventory.Points;
             Ammo = Inventory.QuiverCapacity;
-            CurrentPlayerState = Player.PlayerState.Ready;
+            CurrentPlayerState = PlayerState.Ready;
 
             TotalDeaths = 0;
             TotalMoneyEarned = 0;
@@ -393,19 +393,19 @@ namespace ArrowInTheKnee
             base.Update(gameTime);
             // Reload timing uses wall-clock DateTime.Now, not game time, so it keeps running while
             // the game is not updating.
-            if (Player.PlayerState.Reloading == CurrentPlayerState && DateTime.Now - _reloadStart > Inventory.ReloadTime)
+            if (PlayerState.Reloading == CurrentPlayerState && DateTime.Now - _reloadStart > Inventory.ReloadTime)
             {
                 Ammo = Inventory.QuiverCapacity;
-                CurrentPlayerState = Player.PlayerState.Ready;
+                CurrentPlayerState = PlayerState.Ready;
             }
 
             // The charge counts only while not reloading, so a button held through a reload does
             // not charge.
-            if (_arrowKnocked && Player.PlayerState.Reloading != CurrentPlayerState)
+            if (_arrowKnocked && PlayerState.Reloading != CurrentPlayerState)
             {
                 _arrowKnockedTime += gameTime.ElapsedGameTime;
                 if (_chargedShotTime < _arrowKnockedTime)
-                    CurrentPlayerState = Player.PlayerState.PowerKnocked;
+                    CurrentPlayerState = PlayerState.PowerKnocked;
             }
             
             // position taken from the castle on which the guy is standing
@@ -496,7 +496,7 @@ namespace ArrowInTheKnee
             _objectSprite.FlipSprite = false;
 
             // rotate player sprite based on aim
-            if (Player.PlayerState.Reloading != CurrentPlayerState)
+            if (PlayerState.Reloading != CurrentPlayerState)
             {
                 Vector2 aimDirection = gamePadState.ThumbSticks.Left;
 
@@ -533,8 +533,8 @@ namespace ArrowInTheKnee
                 _arrowKnocked = true;
                 _arrowKnockedTime = TimeSpan.Zero;
 
-                if (Player.PlayerState.Reloading != CurrentPlayerState)
-                    CurrentPlayerState = Player.PlayerState.Knocked;
+                if (PlayerState.Reloading != CurrentPlayerState)
+                    CurrentPlayerState = PlayerState.Knocked;
             }
 
             // fire arrow
@@ -542,7 +542,7 @@ namespace ArrowInTheKnee
             {
                 _arrowKnocked = false;
 
-                if (Player.PlayerState.Reloading != CurrentPlayerState)
+                if (PlayerState.Reloading != CurrentPlayerState)
                 {
                     Vector2 aim = gamePadState.ThumbSticks.Left;
                     // With no stick input the arrow goes right at 0.1 * 19 = 1.9 speed.
@@ -550,12 +550,12 @@ namespace ArrowInTheKnee
                         aim = new Vector2(0.1f, 0f);
 
                     // Charged arrows are new objects; normal arrows come from the pool.
-                    if (_onPowerPotion || Player.PlayerState.PowerKnocked == CurrentPlayerState)
+                    if (_onPowerPotion || PlayerState.PowerKnocked == CurrentPlayerState)
                         _game.AddObject(new ArrowCharged(_game, Position + FiringOffset, new Vector2(aim.X * MaxArrowPower, -aim.Y * MaxArrowPower), this));
                     else
                         _game.AddObject(_game.ArrowPoolInstance.GetNewArrow(Position + FiringOffset, new Vector2(aim.X * MaxArrowPower, -aim.Y * MaxArrowPower), this));
 
-                    CurrentPlayerState = Player.PlayerState.Ready;
+                    CurrentPlayerState = PlayerState.Ready;
                     Ammo--;
                 }
 
@@ -576,7 +576,7 @@ namespace ArrowInTheKnee
             if (input.IsNewKeyPress(Keys.H, playerIndex) || input.IsNewButtonPress(Buttons.Y, playerIndex) && ItemType.None != Inventory.CurrentItemType)
             {
                 // Shows the draw pose while an item is held.
-                CurrentPlayerState = Player.PlayerState.Knocked;
+                CurrentPlayerState = PlayerState.Knocked;
                 // handle patellaSmasher as a special case
                 if (ItemType.PatellaSmasher == Inventory.CurrentItemType)
                 {
@@ -590,9 +590,9 @@ namespace ArrowInTheKnee
             {
                 // Returns to Ready only if arrows remain and no recent reload is still running.
                 if (0 < Ammo && DateTime.Now - _reloadStart > Inventory.ReloadTime)
-                    CurrentPlayerState = Player.PlayerState.Ready;
+                    CurrentPlayerState = PlayerState.Ready;
                 else
-                    CurrentPlayerState = Player.PlayerState.Reloading;
+                    CurrentPlayerState = PlayerState.Reloading;
 
                 switch (Inventory.CurrentItemType)
                 {
@@ -685,7 +685,7 @@ namespace ArrowInTheKnee
         public void InstantReload()
         {
             Ammo = Inventory.QuiverCapacity;
-            CurrentPlayerState = Player.PlayerState.Ready;
+            CurrentPlayerState = PlayerState.Ready;
             // Also clears any charge built up while knocked.
             _arrowKnockedTime = TimeSpan.Zero;
         }

@@ -14,7 +14,7 @@ namespace ArrowInTheKnee.GameObjects
         //Graphics data.
         private static string[] _spriteName = new string[4];
 
-        private ArrowInTheKnee.Graphics.Sprite _objectSprite;
+        private Sprite _objectSprite;
         protected override GraphicsCharacter ObjectCharacter { get { return _objectSprite; } }
 
         private static CollisionData _collisionData;

@@ -12,7 +12,7 @@ namespace ArrowInTheKnee.GameObjects
     {
         //Graphics data.
         private static string _spriteName;
-        private ArrowInTheKnee.Graphics.Sprite _objectSprite;
+        private Sprite _objectSprite;
         protected override GraphicsCharacter ObjectCharacter { get { return _objectSprite; } }
 
         private static CollisionData _collisionData;

@@ -11,7 +11,7 @@ namespace ArrowInTheKnee.GameObjects
     class Dirt : GameObject
     {
         private static string _spriteName;
-        private ArrowInTheKnee.Graphics.Sprite _objectSprite;
+        private Sprite _objectSprite;
 
         public override bool IsFlying { get { return true; } }
         protected override GraphicsCharacter ObjectCharacter { get { return _objectSprite; } }
