@@ -6,8 +6,8 @@ using Microsoft.Xna.Framework.GamerServices;
 namespace ArrowInTheKnee
 {
     /// <summary>
-    /// Trial-mode purchase popup: an advertisement slides up while the dialog slides down. The
-    /// popup closes itself once the game is no longer in trial mode.
+    /// Trial-mode purchase popup: an advertisement slides in from above and the dialog from
+    /// below. The popup closes itself once the game is no longer in trial mode.
     /// </summary>
     class BuyGameScreen : GameScreen
     {
@@ -107,7 +107,7 @@ namespace ArrowInTheKnee
             textPosition.Y += 200;
             // The offset grows with the square of TransitionPosition and is zero at 0. Example:
             // 0.5 gives 0.25, which is 64 px when transitioning on and 128 px otherwise. The
-            // advertisement moves up and the dialog moves down.
+            // advertisement is offset up and the dialog down.
             var changeValue = (float)Math.Pow(TransitionPosition, 2);
             if (ScreenState == ScreenState.TransitionOn)
             {

@@ -197,7 +197,7 @@ namespace ArrowInTheKnee
         {
             this.Health -= damageToInflict;
             // Vibration strength is damage ÷ 5, capped at 1, so 5 or more damage gives a full
-            // shake. Here the flag for controller vibrations is not checked.
+            // shake.
             float vibration = damageToInflict / 5.0f;
             if (vibration > 1.0f){ vibration = 1.0f; }
             this._game.ShakeAllPlayerControllers(vibration);

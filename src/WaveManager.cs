@@ -59,7 +59,7 @@ namespace ArrowInTheKnee
             get
             {
                 // Cycles the five theme songs: wave 1 and wave 6 both give index 1, wave 5 gives
-                // index 5. Wave 0 gives index 1 as well, because the C# remainder of -1 is -1.
+                // index 5. Wave 0 gives index 0, because the C# remainder of -1 is -1, and takes the default.
                 int songIndex = (_waveNumber - 1) % 5 + 1;
                 switch (songIndex)
                 {
@@ -116,7 +116,7 @@ namespace ArrowInTheKnee
             _maxSpawnTime = TimeSpan.FromMilliseconds(starterSpawnTime.TotalMilliseconds * 1.5f);
 
             // The range is split into seven equal steps so that seven rate changes take the spawn
-            // gap from its maximum down to its minimum: with the 1200 ms base above, each step is
+            // gap from its maximum down to its minimum: at wave 10, whose start is 1200 ms, each step is
             // about 206 ms.
             _spawnTimeStep = new TimeSpan((_maxSpawnTime - _minSpawnTime).Ticks / _numRateChangesBeforeReset);
 
@@ -458,7 +458,7 @@ namespace ArrowInTheKnee
             }
             else if(ObjectType.Glutton == idOfBaddieSpawning)
             {
-                // Half a unit fewer per player than ordinary attackers, but never fewer than one:
+                // Half a unit fewer than ordinary attackers, but never fewer than one:
                 // two players give 1.0, four give 2.0.
                 numSpawning = ((_game.NumLivingPlayers + 1) / 2f) - 0.5f;
                 if (1 > numSpawning)

@@ -16,8 +16,8 @@ namespace ArrowInTheKnee.GameObjects
     {
         #region Audio Loading        
         /// <summary>
-        /// These sound instances are static, so every brute shares them. Play on one that is
-        /// already playing does not start it again.
+        /// These sounds are static, so every brute shares them. Play on an instance that is
+        /// already playing does not start it again; the damage sound can overlap.
         /// </summary>
         private static SoundEffectInstance _createSound;
         private static SoundEffect _damageSound;

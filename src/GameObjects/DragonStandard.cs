@@ -11,7 +11,7 @@ namespace ArrowInTheKnee.GameObjects
     /// <summary>
     /// A dragon that first crosses the screen small, dark and mirrored as a distant flyer that
     /// arrows cannot kill, then reappears at the castle at full size and circles a random point,
-    /// throwing fireballs on the base cooldown.
+    /// throwing fireballs on its own attack cooldown.
     /// </summary>
     class DragonStandard : Dragon
     {
@@ -103,8 +103,8 @@ namespace ArrowInTheKnee.GameObjects
 
             _collisionData = new CollisionData(fdbData);
 
-            // These three are single shared instances, so a second dragon playing one restarts the
-            // same sound rather than layering it; the damage sound is a plain SoundEffect and can
+            // These three are single shared instances, so a second dragon's Play is ignored while the
+            // sound is still playing rather than layering it; the damage sound is a plain SoundEffect and can
             // overlap.
             _approachSound = content.Load<Microsoft.Xna.Framework.Audio.SoundEffect>("Sounds\\DragonApproach").CreateInstance();
             _createSound = content.Load<Microsoft.Xna.Framework.Audio.SoundEffect>("Sounds\\DragonCreate").CreateInstance();

@@ -126,7 +126,8 @@ namespace ArrowInTheKnee.GameObjects
 
     /// <summary>
     /// DragonStandard's fireball: it flies at the castle and damages repairmen on the way. It has
-    /// health 1, so any arrow destroys it, and an ice arrow stops it while it is frozen.
+    /// health 1, so a standard or charged arrow destroys it, and an ice arrow stops it while it
+    /// is frozen.
     /// </summary>
     class FireballStandard : Fireball
     {

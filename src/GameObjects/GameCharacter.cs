@@ -29,8 +29,8 @@ namespace ArrowInTheKnee.GameObjects
 		private bool _windingUpForAttack;
 
 		/// <summary>
-		/// Shared by all characters; a single instance means a new attack sound restarts rather
-		/// than overlaps.
+		/// Shared by all characters; a single instance means a new attack sound is skipped while
+		/// the last one still plays, rather than overlapping it.
 		/// </summary>
 		private static SoundEffectInstance _attackSound;
 

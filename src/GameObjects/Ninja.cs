@@ -16,9 +16,6 @@ namespace ArrowInTheKnee.GameObjects
     /// </summary>
     class Ninja : ClimbingBaddie
     {
-        /// <summary>
-        /// This constant is not read by any of the code here.
-        /// </summary>
         private const float BushTossRange = 50f;
 
         #region Audio Loading        

@@ -133,9 +133,9 @@ namespace ArrowInTheKnee.GameObjects
                 // Just fired last frame, update collision rect and reset flag.
                 if (_justFired)
                 {
-                    // For the one frame after firing, the rectangle is made large, presumably so
-                    // that collision checks reach this object; the actual hit test is done against
-                    // the ray.
+                    // For the one frame after firing, the rectangle covers the screen so that the
+                    // rectangle pre-check lets every object reach CollisionCheck; the actual hit
+                    // test is done against the ray.
                     CollisionRectangle = new Rectangle(0, 0, 1300, 900);
                     _justFired = false;
                 }

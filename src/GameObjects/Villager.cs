@@ -83,8 +83,8 @@ namespace ArrowInTheKnee.GameObjects
         private float MaxSpeed = 4f;
 
         /// <summary>
-        /// The base velocity is fixed at -2.5 on X; the walking speed is randomized separately
-        /// below.
+        /// The -2.5 X velocity handed to the base is replaced below by a random walking speed,
+        /// since WalkSpeed is the X velocity.
         /// </summary>
         public Villager(GameplayScreen game, Vector2 initialPosition)
             : base(game, initialPosition, new Vector2(-2.5F, 0))

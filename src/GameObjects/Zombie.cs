@@ -171,8 +171,8 @@ namespace ArrowInTheKnee.GameObjects
                 _game.DirtPoolInstance.AddDirt(new Dirt(_game, new Vector2(initialPosition.X,
                     GroundLevel + 10), 1));
 
-                // Stands still while rising; since the constructor sets no velocity, WalkSpeed is
-                // presumably set again on the move to walking elsewhere.
+                // Stands still while rising; GroundBaddie.Update sets the walking speed again once
+                // the zombie is on the ground and ready.
                 WalkSpeed = 0;
             }
             else //otherwise walk straight up to the castle and get busy smashing...

@@ -92,8 +92,8 @@ namespace ArrowInTheKnee.Screens
                 this._timeDisplayed > this.MaxTimeDisplayed
                 )
             {
-                // Both screens are added before this one exits, so the main menu sits above the
-                // background.
+                // Each goes in beneath every other screen, and the background goes in last, so the
+                // main menu sits above it.
                 this.ScreenManager.AddScreen(new MainMenuScreen(), null, false);
                 this.ScreenManager.AddScreen(new BackgroundScreen(), null, false);
                 this.ExitScreen();

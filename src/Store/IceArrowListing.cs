@@ -26,8 +26,8 @@ namespace ArrowInTheKnee.Store
         {
             get
             {
-                // A count of zero shows nothing at all. Any other count gets a leading space so it
-                // can be appended straight after other listing text, for example " 10".
+                // A count of zero shows nothing at all. Any other count gets a leading space, for
+                // example " 10".
                 if ( this._scroll.Owner.Inventory.IceArrowCount == 0 )
                 {
                     return String.Empty;
