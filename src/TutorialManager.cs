@@ -194,8 +194,6 @@ namespace ArrowInTheKnee
                 // Centers the text block on the viewport.
                 Vector2 textPosition = (viewportSize - textSize) / 2.0f;
 
-                float fontLineSpacing = font.MeasureString("W").Y;
-
                 // Padding of 92 pixels on each side and 32 above and below the text.
                 Rectangle backgroundRect = new Rectangle(
                     (int)textPosition.X - 92,
