@@ -59,7 +59,7 @@ namespace ArrowInTheKnee
             get
             {
                 // Cycles the five theme songs: wave 1 and wave 6 both give index 1, wave 5 gives
-                // index 5. Wave 0 gives index 0, because the C# remainder of -1 is -1, and takes the default.
+                // index 5. Wave 0 gives index 0 (the C# remainder of -1 is -1): the default case.
                 int songIndex = (_waveNumber - 1) % 5 + 1;
                 switch (songIndex)
                 {
@@ -116,8 +116,8 @@ namespace ArrowInTheKnee
             _maxSpawnTime = TimeSpan.FromMilliseconds(starterSpawnTime.TotalMilliseconds * 1.5f);
 
             // The range is split into seven equal steps so that seven rate changes take the spawn
-            // gap from its maximum down to its minimum: at wave 10, whose start is 1200 ms, each step is
-            // about 206 ms.
+            // gap from its maximum down to its minimum: at wave 10, which starts at 1200 ms, each
+            // step is about 206 ms.
             _spawnTimeStep = new TimeSpan((_maxSpawnTime - _minSpawnTime).Ticks / _numRateChangesBeforeReset);
 
             // Set large so the first real update passes the spawn check without waiting.

@@ -12,7 +12,7 @@ namespace ArrowInTheKnee.GameObjects
     /// <summary>
     /// Arrows are a subclass of the gameObject class.  They have momentum, and are the primary
     /// means by which the user/computer player will score points and the user will cause damage to
-    /// the zombie horde.  Arrows also have an owner and an initial speed; an ice arrow does 0 damage.
+    /// the zombie horde.  Arrows also have an owner, initial speed, and damage of 0.
     /// </summary>
     class ArrowIce : Arrow
     {

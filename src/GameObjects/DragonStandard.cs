@@ -103,9 +103,9 @@ namespace ArrowInTheKnee.GameObjects
 
             _collisionData = new CollisionData(fdbData);
 
-            // These three are single shared instances, so a second dragon's Play is ignored while the
-            // sound is still playing rather than layering it; the damage sound is a plain SoundEffect and can
-            // overlap.
+            // These three are single shared instances, so a second dragon's Play is ignored while
+            // the sound is still playing rather than layering it; the damage sound is a plain
+            // SoundEffect and can overlap.
             _approachSound = content.Load<Microsoft.Xna.Framework.Audio.SoundEffect>("Sounds\\DragonApproach").CreateInstance();
             _createSound = content.Load<Microsoft.Xna.Framework.Audio.SoundEffect>("Sounds\\DragonCreate").CreateInstance();
             _damageSound = content.Load<Microsoft.Xna.Framework.Audio.SoundEffect>("Sounds\\DragonDamage");

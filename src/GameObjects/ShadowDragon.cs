@@ -80,8 +80,8 @@ namespace ArrowInTheKnee.GameObjects
 							_behindYouSound.Play();
 						}
 						break;
-                    // Entering FlyingToFront calls Attack(), which restarts the attack cooldown, if it
-                    // has run out, before the next front attack.
+                    // Entering FlyingToFront calls Attack(), which restarts the attack cooldown, if
+                    // it has run out, before the next front attack.
                     case ShadowDragonState.FlyingToFront:
                         Attack();
                         break;
